@@ -1,0 +1,11 @@
+using UnityEngine;
+using Vectrosity;
+
+public class VectorLines: MonoBehaviour  {
+	void Start () {
+	}
+
+	void Update () {
+	
+	}
+}

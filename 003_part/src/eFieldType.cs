@@ -1,0 +1,12 @@
+using UnityEngine;
+
+[System.Serializable]
+public enum eFieldType
+{
+    Normal,
+    Required,
+    Email,
+    RequiredEmail,
+    Verify,
+    ReadOnly
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+[System.Serializable]
+public enum eWindowMode
+{
+    Choice,
+    Login,
+    Create,
+    Details,
+    Waiting
+}
