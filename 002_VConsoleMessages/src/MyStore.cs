@@ -1,5 +1,4 @@
 using UnityEngine;
-using Prime31;
 using UnityEngine.Purchasing.Extension;
 using System.Collections.ObjectModel;
 using UnityEngine.Purchasing;

@@ -1,0 +1,16 @@
+using System;
+using System.IO;
+using StandIn;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+// Each test starts on an empty stand-in world with its own data folder.
+public abstract class World : IDisposable
+{
+	protected readonly string Folder = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+
+	protected World() { Host.Reset(Folder); }
+
+	public void Dispose() { try { Directory.Delete(Folder, true); } catch (IOException) { } }
+}
