@@ -15,6 +15,7 @@ namespace StandIn
 			Engine.Clear();
 			Time.Reset();
 			Input.Reset();
+			GUI.Reset();
 			Application.ClearLogCallbacks();
 			SceneManager.ClearEvents();
 			SceneManager.builders.Clear();
@@ -22,6 +23,7 @@ namespace StandIn
 			SceneManager.loading = null;
 			SceneManager.active = new Scene { name = "", buildIndex = -1 };
 			Resources.assets.Clear();
+			tk2dSpriteCollectionData.placeholder = null;
 			Resources.folder = resourcesPath ?? Path.Combine(AppContext.BaseDirectory, "Resources");
 			Application.persistentPath = persistentDataPath;
 			Application.dataFolder = dataPath ?? persistentDataPath;
@@ -47,11 +49,21 @@ namespace StandIn
 		}
 		public static bool QuitRequested { get { return Application.quitRequested; } }
 
+		// A prefab: an object kept out of the scene, so what is added to it doesn't wake up until it
+		// is instantiated. Children join it when parented to it.
+		public static GameObject NewPrefab(string name) { return new GameObject(name, false); }
+
 		public static void PutAsset(string path, UnityEngine.Object asset)
 		{
 			if (asset is GameObject) Engine.MakeAsset((GameObject)asset);
 			Resources.assets[path] = asset;
 		}
+
+		// A click on a scene button: its message goes to its target now, as tk2d's UI does.
+		public static bool Click(tk2dUIItem button) { return button.Click(); }
+
+		// A sound asset (the audio itself is missing): a clip of that name and length.
+		public static AudioClip MakeClip(string name, float seconds) { return new AudioClip { name = name, seconds = seconds }; }
 
 		// Input for the next frame.
 		public static void KeyDown(KeyCode key) { Input.held.Add(key); Input.fedDown.Add(key); }
@@ -60,5 +72,11 @@ namespace StandIn
 		public static void Type(string text) { Input.fedText += text; }
 		public static void MoveMouse(Vector2 screenPosition) { Input.pointer = screenPosition; }
 		public static void Touch(Touch touch) { Input.fedTouches.Add(touch); }
+		// A click on the IMGUI of the next frame: at a point (GUI coordinates, y down) or on the
+		// button with that label.
+		public static void ClickGUI(Vector2 guiPoint) { GUI.fedClick = guiPoint; }
+		public static void ClickGUI(string label) { GUI.fedLabelClick = label; }
+		// The texts the last frame's OnGUI showed.
+		public static string[] GuiTexts { get { return GUI.shown.ToArray(); } }
 	}
 }

@@ -88,3 +88,55 @@ namespace UnityEngine
 		public static void DrawLine(Vector3 from, Vector3 to) { }
 	}
 }
+
+namespace UnityEngine
+{
+	public class TextMesh : Component
+	{
+		public string text = "";
+		public Color color = Color.white;
+		public float characterSize = 1;
+		public int fontSize;
+	}
+
+	// An orthographic camera looking along its forward axis; its view is the screen.
+	public class Camera : Behaviour
+	{
+		public bool orthographic = true;
+		public float orthographicSize = 5, depth, nearClipPlane = 0.3f, farClipPlane = 1000;
+		public Color backgroundColor = Color.black;
+		public int cullingMask = -1;
+
+		public static Camera main
+		{
+			get
+			{
+				foreach (GameObject g in GameObject.FindGameObjectsWithTag("MainCamera"))
+				{
+					Camera c = g.GetComponent<Camera>();
+					if (c != null && c.enabled) return c;
+				}
+				return null;
+			}
+		}
+		public int pixelWidth { get { return Screen.width; } }
+		public int pixelHeight { get { return Screen.height; } }
+		public float aspect { get { return (float)Screen.width / Screen.height; } }
+		float UnitsPerPixel { get { return 2 * orthographicSize / Screen.height; } }
+
+		public Vector3 ScreenToWorldPoint(Vector3 p)
+		{
+			Vector3 local = new Vector3((p.x - Screen.width / 2f) * UnitsPerPixel, (p.y - Screen.height / 2f) * UnitsPerPixel, p.z);
+			return transform.position + transform.rotation * local;
+		}
+		public Vector3 WorldToScreenPoint(Vector3 p)
+		{
+			Vector3 local = Quaternion.Inverse(transform.rotation) * (p - transform.position);
+			return new Vector3(local.x / UnitsPerPixel + Screen.width / 2f, local.y / UnitsPerPixel + Screen.height / 2f, local.z);
+		}
+		public Ray ScreenPointToRay(Vector3 p)
+		{
+			return new Ray(ScreenToWorldPoint(new Vector3(p.x, p.y, nearClipPlane)), transform.forward);
+		}
+	}
+}

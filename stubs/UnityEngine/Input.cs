@@ -49,6 +49,7 @@ namespace UnityEngine
 			KeyCode k;
 			return System.Enum.TryParse(name.Replace(" ", ""), true, out k) ? k : KeyCode.None;
 		}
+		internal static IEnumerable<KeyCode> pressedThisFrame { get { return down.Where(k => k < KeyCode.Mouse0).ToArray(); } }
 		public static bool anyKey { get { return held.Count > 0; } }
 		public static bool anyKeyDown { get { return down.Count > 0; } }
 		public static string inputString { get { return typed; } }

@@ -216,7 +216,7 @@ namespace UnityEngine
 				try { blank = new GameObject(Path.GetFileName(path)); }
 				finally { Engine.MakingAsset = false; }
 			}
-			else if (typeof(Component).IsAssignableFrom(type) || type.IsAbstract) return null;
+			else if (typeof(Component).IsAssignableFrom(type) || type.IsAbstract || type == typeof(TextAsset)) return null;
 			else blank = (Object)Activator.CreateInstance(type, true);
 			blank.name = Path.GetFileName(path);
 			return assets[path] = blank;
