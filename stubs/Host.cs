@@ -14,6 +14,9 @@ namespace StandIn
 		{
 			Engine.Clear();
 			Time.Reset();
+			AudioListener.volume = 1;
+			AudioSettings.outputSampleRate = 48000;
+			AudioSettings.speakerMode = AudioSpeakerMode.Stereo;
 			Input.Reset();
 			GUI.Reset();
 			Application.ClearLogCallbacks();

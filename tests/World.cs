@@ -3,7 +3,7 @@ using System.IO;
 using StandIn;
 using Xunit;
 
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
+[assembly: CollectionBehavior(CollectionBehavior.CollectionPerAssembly)]
 
 // Each test starts on an empty stand-in world with its own data folder.
 public abstract class World : IDisposable

@@ -555,10 +555,9 @@ public class VConsole : MonoBehaviour {
 			bool up = Event.current.type == EventType.KeyDown && Event.current.keyCode == KeyCode.UpArrow;
 			bool down = Event.current.type == EventType.KeyDown && Event.current.keyCode == KeyCode.DownArrow;
 
-			// The key that closes the console can also reach the text field. The check at the "`"
-			// branch below clears that stray character.
+			// The key that toggles the console in Update can also reach the text field. The check at
+			// the "`" branch below clears that stray character.
 			if(tilde) {
-				open = false;
 				inputText = string.Empty;
 			}
 
@@ -642,7 +641,7 @@ public class VConsole : MonoBehaviour {
 				continue;
 			}
 			
-			string[] inputs = SplitInputs(s).ToArray();
+			string[] inputs = SplitInputs(s.Trim()).ToArray();
 			if(inputs.Length == 0) {
 				continue;
 			}

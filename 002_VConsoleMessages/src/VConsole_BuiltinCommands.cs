@@ -81,7 +81,7 @@ public static class VConsole_BuiltinCommands
     /// Gets / Sets whether commands are hidden from the console
     /// </summary>
     [ConsoleCommand("hide_commands", "Whether to hide commands run in the console", new string[] { })]
-    public static bool hideCommands { get; set; }
+    public static bool hideCommands { get { return VConsole.hideCommands; } set { VConsole.hideCommands = value; } }
 
     /// <summary>
     /// Gets / Sets the max commands allowed in the console
@@ -100,6 +100,7 @@ public static class VConsole_BuiltinCommands
     [ConsoleCommand("macro_cmd", "Sets a macro command", new string[] { })]
     public static void CommandMacro(string macro, string command)
     {
+        macro = macro.ToLower();
         // Add-or-replace: redefining an existing macro overwrites its command instead of throwing
         // on a duplicate key.
         if (VConsole.commandMacros.ContainsKey(macro))
@@ -118,6 +119,7 @@ public static class VConsole_BuiltinCommands
     [ConsoleCommand("macro_cmd_remove", "Removes a macro command", new string[] { })]
     public static void CommandMacroRemove(string macro)
     {
+        macro = macro.ToLower();
         // Removing a macro that was never set does nothing and reports nothing.
         if (VConsole.commandMacros.ContainsKey(macro))
         {

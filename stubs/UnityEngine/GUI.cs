@@ -1,6 +1,6 @@
 // Stand-in for Unity's immediate-mode GUI (GUI, GUILayout, GUIStyle, GUISkin, GUIContent, Event).
-// Nothing is drawn. Each frame OnGUI runs once per event, as in Unity: Layout, a KeyDown for each
-// key pressed, the typed text, the host's click (MouseDown, MouseUp), then Repaint. A Button reports
+// Nothing is drawn. Each frame OnGUI runs once per event, as in Unity: Layout, the typed text, a KeyDown
+// for each key pressed, the host's click (MouseDown, MouseUp), then Repaint. A Button reports
 // the host's click inside its rect (or on its label, for layout buttons, which have no rect here);
 // the focused text or password field takes the typed text. The texts of a Repaint are kept for the
 // host to read.
@@ -88,8 +88,8 @@ namespace UnityEngine
 		internal static void RunOnGUI(MonoBehaviour[] behaviours)
 		{
 			List<Event> events = new List<Event> { new Event { type = EventType.Layout } };
-			foreach (KeyCode k in Input.pressedThisFrame) events.Add(new Event { type = EventType.KeyDown, keyCode = k });
 			if (Input.inputString.Length > 0) events.Add(new Event { type = EventType.KeyDown, character = Input.inputString[0] });
+			foreach (KeyCode k in Input.pressedThisFrame) events.Add(new Event { type = EventType.KeyDown, keyCode = k });
 			Vector2? click = fedClick; string labelClick = fedLabelClick;
 			fedClick = null; fedLabelClick = null;
 			if (click.HasValue || labelClick != null)
