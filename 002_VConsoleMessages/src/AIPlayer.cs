@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Collections.Generic;
 
 public class AIPlayer : Player
 {
@@ -315,6 +316,40 @@ public class AIPlayer : Player
         if(wereTheyAllFuckingKilledByTheKommie)
         {
             ObjectivesManager.Instance.AllEnemiesDead();
+        }
+    }
+
+    /// <summary>
+    /// This side's living anti-aircraft units, which roll against planes flying past.
+    /// </summary>
+    public List<WarUnit> GetAAGunsLocations()
+    {
+        return unitsUnderControl.FindAll(u => u != null && !u.isDying && u.isAntiAerial);
+    }
+
+    /// <summary>
+    /// Marks the hexes this side's anti-aircraft units cover.
+    /// </summary>
+    public void ShowAntiAerialCoverage(bool select)
+    {
+        foreach(WarUnit unit in GetAAGunsLocations())
+        {
+            unit.HighlightCoverage(select);
+        }
+    }
+
+    /// <summary>
+    /// Marks the hexes of this side's units that an air strike can be sent at.
+    /// </summary>
+    public void ShowUnitsAttackableByFighter(bool select)
+    {
+        foreach(WarUnit unit in unitsUnderControl)
+        {
+            if(unit != null && !unit.isDying)
+            {
+                HexMap.Instance.HighlightHex(select ? 4 : 3, unit.row, unit.column);
+                unit.ShowBombardByPlane(select);
+            }
         }
     }
 

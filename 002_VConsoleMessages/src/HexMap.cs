@@ -1263,7 +1263,7 @@ public class HexMap : MonoBehaviour {
 			{
 				// For Germans, the map records the hex that the AIController reports, not the one
 				// requested.
-				if(selectedUnit.nationType == WarUnit.Nation.Germans)
+				if(selectedUnit.nationType == WarUnit.Nation.German)
 				{
 					AIController c = selectedUnit.GetComponent<AIController>();
 					x = (int)c.moveTo.x;

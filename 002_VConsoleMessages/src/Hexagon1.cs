@@ -104,7 +104,7 @@ public class Hexagon1 : MonoBehaviour
     if (infos == null)
     {
       infos = new List<TooltipHandler.Info>();
-      if (hexType != HexMap.HexType.Normal)
+      if (hexType != HexMap.HexType.Grasslands)
       {
         infos.Add(new TooltipHandler.Info(TooltipHandler.Styles.SmallInfo, hexType.ToString()));
       }
@@ -171,7 +171,7 @@ public class Hexagon1 : MonoBehaviour
         Gizmos.DrawIcon(transform.position, "urss.png", false);
       }
     }
-    else if (hexType == HexMap.HexType.Normal)
+    else if (hexType == HexMap.HexType.Grasslands)
     {
       Gizmos.color = Color.green;
     }

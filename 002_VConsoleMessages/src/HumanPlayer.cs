@@ -333,6 +333,20 @@ public void HighLightSupplyHexes(bool select, int supply)
 
 
 
+/// <summary>
+/// Shows or hides the icons under this side's units that tell which can still fire and move.
+/// </summary>
+public void ShowSelectionUnderUnits(bool select)
+    {
+        foreach(WarUnit unit in unitsUnderControl)
+        {
+            if(unit != null && !unit.isDying)
+                unit.ShowSelectionIcon(select);
+        }
+    }
+
+
+
 public override void IsNowActive(){
     
     CameraScript.Instance.ShowPlayerTurn(0);

@@ -136,11 +136,11 @@ public class ObjectivesManager : MonoBehaviour
 			{
 				bool addObjective = true;
 				
-				// The objective is met only when no target city is held by player1. An empty array
+				// The objective is met only when no target city is held by the Russian side. An empty array
 				// meets it on the first check.
 				for(int j = 0; j < targetCities.Length; j++)
 				{
-					if(targetCities[j].occupyingNation == WarUnit.Nation.player1)
+					if(targetCities[j].occupyingNation == WarUnit.Nation.Russian)
 						addObjective = false;
 				}
 	
@@ -633,9 +633,9 @@ public class ObjectivesManager : MonoBehaviour
 	
 	public void UnitDied(WarUnit.Nation nation)
 	{
-		// A unit of player1 dying counts toward unitsKilled, and any other nation toward
+		// A Russian unit dying counts toward unitsKilled, and any other nation toward
 		// unitsDied.
-		if(nation == WarUnit.Nation.player1)
+		if(nation == WarUnit.Nation.Russian)
 			unitsKilled++;
 		else
 			unitsDied++;
@@ -643,7 +643,7 @@ public class ObjectivesManager : MonoBehaviour
 	
 	public void DamageReceived(WarUnit.Nation nation, float damage)
 	{
-		if(nation == WarUnit.Nation.player1)
+		if(nation == WarUnit.Nation.Russian)
 			damageDealt+= Mathf.FloorToInt(damage);
 		else
 			damageReceived+= Mathf.FloorToInt(damage);

@@ -1986,7 +1986,7 @@ public class WarUnit : MonoBehaviour
 				float probCritial = UnityEngine.Random.Range (0, 100);
 				if ((int)probCritial/10 % 2 == 0 && (int)probCritial % 10 == 0 && PlayerPrefs.GetInt("criticalHit" + nationType.ToString()) == 0) {
 					isCriticalHit = true;
-					PlayerPrefs.SetInt("criticalHit", 1);
+					PlayerPrefs.SetInt("criticalHit" + nationType.ToString(), 1);
 					// The critical doubling comes after the return-fire, smoke, flank and indirect
 					// factors. A base of 40 that was halved for indirect fire (20) becomes 40
 					// again.

@@ -10,8 +10,15 @@ namespace UnityEngine
 		public int renderQueue = 2000;
 		public Color color = Color.white;
 		public Texture mainTexture;
+		readonly System.Collections.Generic.Dictionary<string, float> floats = new System.Collections.Generic.Dictionary<string, float>();
 		public Material() { }
-		public Material(Material source) { renderQueue = source.renderQueue; color = source.color; mainTexture = source.mainTexture; name = source.name; }
+		public Material(Material source)
+		{
+			renderQueue = source.renderQueue; color = source.color; mainTexture = source.mainTexture; name = source.name;
+			floats = new System.Collections.Generic.Dictionary<string, float>(source.floats);
+		}
+		public void SetFloat(string propertyName, float value) { floats[propertyName] = value; }
+		public float GetFloat(string propertyName) { float v; return floats.TryGetValue(propertyName, out v) ? v : 0; }
 	}
 
 	public class Texture : Object
@@ -27,6 +34,8 @@ namespace UnityEngine
 	public class Renderer : Component
 	{
 		public bool enabled = true;
+		// Nothing is drawn, so a renderer covers no area: its bounds are its position.
+		public Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
 		Material[] shared = new Material[0];
 		bool instanced;
 
@@ -82,10 +91,21 @@ namespace UnityEngine
 		public void Stop() { playing = false; }
 	}
 
+	// Gizmos are drawn by the editor only.
 	public static class Gizmos
 	{
 		public static Color color = Color.white;
 		public static void DrawLine(Vector3 from, Vector3 to) { }
+		public static void DrawSphere(Vector3 center, float radius) { }
+		public static void DrawIcon(Vector3 center, string name, bool allowScaling) { }
+	}
+
+	// Plays and stops as called; the animation clips themselves are art that isn't here.
+	public class Animation : Behaviour
+	{
+		public bool isPlaying { get; private set; }
+		public bool Play() { isPlaying = true; return true; }
+		public void Stop() { isPlaying = false; }
 	}
 }
 
@@ -139,4 +159,9 @@ namespace UnityEngine
 			return new Ray(ScreenToWorldPoint(new Vector3(p.x, p.y, nearClipPlane)), transform.forward);
 		}
 	}
+}
+
+namespace UnityEngine
+{
+	public class Font : Object { }
 }

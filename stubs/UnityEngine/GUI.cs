@@ -54,6 +54,7 @@ namespace UnityEngine
 	}
 
 	public sealed class GUILayoutOption { }
+	public enum ScaleMode { StretchToFill, ScaleAndCrop, ScaleToFit }
 
 	public static class GUI
 	{
@@ -162,6 +163,7 @@ namespace UnityEngine
 		public static void Box(Rect position, string text) { Show(text); }
 		public static void Box(Rect position, GUIContent content) { Show(content.text); }
 		public static void DrawTexture(Rect position, Texture image) { }
+		public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode, bool alphaBlend, float imageAspect) { }
 		public static bool Button(Rect position, string text) { Show(text); return Clicked(position, text); }
 		public static bool Button(Rect position, string text, GUIStyle style) { return Button(position, text); }
 		public static bool Button(Rect position, Texture image) { return Clicked(position, null); }

@@ -12,6 +12,7 @@ namespace UnityEngine
 		public int fingerId;
 		public Vector2 position, deltaPosition;
 		public TouchPhase phase;
+		public float deltaTime;
 		public int tapCount;
 	}
 

@@ -337,6 +337,7 @@ namespace UnityEngine
 			Vector3 lo = min, hi = max;
 			return p.x >= lo.x && p.x <= hi.x && p.y >= lo.y && p.y <= hi.y && p.z >= lo.z && p.z <= hi.z;
 		}
+		public void SetMinMax(Vector3 min, Vector3 max) { center = (min + max) / 2; extents = (max - min) / 2; }
 		public void Encapsulate(Vector3 p)
 		{
 			Vector3 lo = Vector3.Min(min, p), hi = Vector3.Max(max, p);
