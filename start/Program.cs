@@ -15,7 +15,7 @@ public static class Player
 	{
 		Host.Reset(dataFolder);
 		Host.AddScene("boot", () => new GameObject("Init").AddComponent<Init>());
-		SceneManager.sceneLoaded += (scene, mode) => Console.WriteLine("Scene loaded: " + scene.name + " (" + scene.buildIndex + ")");
+		SceneManager.sceneLoaded += (scene, mode) => System.Console.WriteLine("Scene loaded: " + scene.name + " (" + scene.buildIndex + ")");
 		Host.StartScene("boot");
 	}
 
@@ -26,7 +26,7 @@ public static class Player
 		for (int i = 0; i < args.Length; i++)
 		{
 			if (args[i] == "--data" && i + 1 < args.Length) data = Path.GetFullPath(args[++i]);
-			else if (!int.TryParse(args[i], out frames)) { Console.Error.WriteLine("usage: Start [frames] [--data DIR]"); return 2; }
+			else if (!int.TryParse(args[i], out frames)) { System.Console.Error.WriteLine("usage: Start [frames] [--data DIR]"); return 2; }
 		}
 
 		Boot(data);
@@ -36,7 +36,7 @@ public static class Player
 			Host.RunFrame();
 			run++;
 		}
-		Console.WriteLine(Host.QuitRequested ? "Application.Quit after " + run + " frames" : "Stopped after " + run + " frames");
+		System.Console.WriteLine(Host.QuitRequested ? "Application.Quit after " + run + " frames" : "Stopped after " + run + " frames");
 		return 0;
 	}
 }
