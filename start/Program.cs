@@ -8,7 +8,7 @@ using StandIn;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
-public static class Player
+public static class GamePlayer
 {
 	// The boot scene holds the object with Init, as the first scene of the build does.
 	public static void Boot(string dataFolder)

@@ -8,7 +8,7 @@ public class BootTests : World
 	[Fact]
 	public void BootLoadsMainMenuAndKeepsTheTutorialFlag()
 	{
-		Player.Boot(Folder);
+		GamePlayer.Boot(Folder);
 		Assert.Equal("boot", Application.loadedLevelName);
 
 		Host.RunFrame();
