@@ -1,0 +1,328 @@
+using System.Collections.Generic;
+using StandIn;
+using UnityEngine;
+
+// A battle scene as the mission scenes hold it, placed with the game's real classes: a 4 x 6 hex
+// map (row-major "Hexagon" children), both sides, the cameras, the supply bar, the objectives, and
+// the prefabs the battle loads from Resources. Objects are built inactive and switched on, so
+// their Awake sees the inspector values, as in a loaded scene.
+public class Battle
+{
+	public const int Rows = 4, Columns = 6;
+	public HexMap Map;
+	public HumanPlayer Human;
+	public AIPlayer AI;
+	public ObjectivesManager Objectives;
+	public SupplyDepotBar Bar;
+	public Camera Main, Gui;
+	public readonly List<GameObject> Hexes = new List<GameObject>();
+
+	public static Vector3 HexPos(int row, int column) { return new Vector3(column * 0.3f + (row % 2 == 1 ? 0.15f : 0), -row * 0.22f, 0); }
+
+	static GameObject Make(string name, Transform parent = null, Vector3 local = default(Vector3))
+	{
+		GameObject g = new GameObject(name);
+		if (parent != null) { g.transform.parent = parent; g.transform.localPosition = local; }
+		return g;
+	}
+	static T Add<T>(GameObject g) where T : Component { return g.AddComponent<T>(); }
+	static Renderer Shown(GameObject g) { Renderer r = g.AddComponent<MeshRenderer>(); r.sharedMaterial = new Material(); return r; }
+	static TextMesh Text(Transform parent, string path) { return Scenes.Child(parent, path).AddComponent<TextMesh>(); }
+
+	// The tooltip a unit prefab carries: title and the four stat bars with their squares.
+	static void Tooltip(Transform unit, string title)
+	{
+		GameObject tip = Make("Tooltip", unit);
+		GameObject head = Make("Title", tip.transform);
+		head.AddComponent<tk2dSprite>();
+		Text(head.transform, "text").text = title;
+		foreach (string bar in new[] { "0 vsArmor", "1 vsInfantry", "2 vsArtilery", "3 HP", "4 Range" })
+		{
+			Text(tip.transform, bar + "/Number");
+			for (int i = 0; i < 11; i++) Make("square" + i, Scenes.Child(tip.transform, bar).transform);
+		}
+	}
+
+	// A unit as its prefab holds it, inactive until the caller switches it on.
+	public static WarUnit UnitPrefab(string name, WarUnit.Nation nation, WarUnit.UnitType type, bool asset = false)
+	{
+		GameObject g = asset ? Host.NewPrefab(name) : Make(name);
+		g.SetActive(false);
+		Transform t = g.transform;
+		g.AddComponent<tk2dSprite>();
+		BoxCollider box = g.AddComponent<BoxCollider>();
+		box.size = new Vector3(0.2f, 0.2f, 0.02f);
+		Tooltip(t, name);
+		GameObject ui = Make("Interface", t);
+		foreach (string ability in new[] { "Ability1", "Ability2" })
+		{
+			GameObject button = Make(ability, ui.transform);
+			button.AddComponent<BoxCollider>();
+			button.AddComponent<tk2dUIItem>();
+			Make("ButtonGraphic", button.transform).AddComponent<tk2dSprite>();
+		}
+		Text(ui.transform, "att_cannon/att_cannon_text");
+		Text(ui.transform, "att_rifle/att_rifle_text");
+		Make("fuel", ui.transform);
+		ui.AddComponent<BoxCollider>();
+		ui.AddComponent<UnitInterface>();
+		foreach (string icon in new[] { "Modifiers/Ammo", "Modifiers/Gas", "Modifiers/Suppressed", "Modifiers/Fatigued", "ATGrenade", "APCR" })
+			Shown(Scenes.Child(t, icon));
+		Make("Charge", t); Make("Bombard", t);
+		Text(t, "SupplyCost/cost");
+		foreach (string rank in new[] { "rank1", "rank2", "rank3" }) Scenes.Child(t, "UnitParamsUI/" + rank).AddComponent<tk2dSprite>();
+		Scenes.Child(t, "UnitParamsUI/life_bar").AddComponent<tk2dSlicedSprite>();
+		Text(t, "UnitParamsUI/no1_text"); Text(t, "UnitParamsUI/no2_text");
+		GameObject attack = Make("AttackUI", t);
+		attack.AddComponent<AttackUI>();
+		Text(attack.transform, "loss"); Text(attack.transform, "retaliation");
+		for (int i = 0; i < 12; i++) Make("muzzle", Scenes.Child(t, "FirePoints/FirePoint" + i).transform);
+		Make("Entrench", t).AddComponent<tk2dSprite>();
+
+		WarUnit unit = g.AddComponent<WarUnit>();
+		unit.nationType = nation;
+		unit.unitType = type;
+		unit.tankDamage = new[] { 40f, 20f };
+		unit.infantryDamage = new[] { 60f, 30f };
+		unit.artileryDamage = new[] { 50f };
+		unit.movementRange = 2;
+		unit.ammo = 6;
+		unit.fuel = 5;
+		unit.successRatePercent = 100;
+		if (nation == WarUnit.Nation.Russian) g.AddComponent<AIController>();
+		return unit;
+	}
+
+	public static WarUnit Unit(string name, WarUnit.Nation nation, WarUnit.UnitType type, int row, int column)
+	{
+		WarUnit unit = UnitPrefab(name, nation, type);
+		unit.row = row;
+		unit.column = column;
+		unit.transform.parent = GameObject.Find(nation == WarUnit.Nation.German ? "Units" : "Units/Soviet").transform;
+		return unit;
+	}
+
+	static GameObject Effect(string path, float duration)
+	{
+		GameObject prefab = Host.NewPrefab(path.Substring(path.LastIndexOf('/') + 1));
+		ParticleSystem p = prefab.AddComponent<ParticleSystem>();
+		p.loop = false;
+		p.duration = duration;
+		prefab.AddComponent<AutoDestroy>();
+		Host.PutAsset(path, prefab);
+		return prefab;
+	}
+
+	static void Prefabs()
+	{
+		GameObject sound = Host.NewPrefab("SoundManager");
+		sound.AddComponent<AudioSource>();
+		SoundManager sm = sound.AddComponent<SoundManager>();
+		sm.audioCLips = new[] { Host.MakeClip("die_explosion", 0.5f), Host.MakeClip("march", 1), Host.MakeClip("tank_move2", 1) };
+		foreach (string clip in new[] { "suppressionFire", "entrench", "cammouflage", "molotov", "atGrenade", "sniper", "smoke", "reload", "conquerCity", "deflect" })
+			typeof(SoundManager).GetField(clip).SetValue(sm, Host.MakeClip(clip, 0.3f));
+		Host.PutAsset("SoundManager", sound);
+
+		foreach (string effect in new[] { "FireEffect", "Rifle", "DieEffect", "Shrapnel", "LevelUp", "ConquerCity", "Flak", "SmokeGrenade", "FireBurning", "FlamethrowerB", "PlaneShoot", "Parachute_diamond", "SmokeHurt", "DebrisTank", "DebrisInfantry" })
+			Effect("Effects/" + effect, 0.2f);
+		Effect("Effects/KatushaRocket", 0.2f).AddComponent<KatushaFire>();
+
+		GameObject state = Host.NewPrefab("CombatStateMessage");
+		state.AddComponent<tk2dSprite>();
+		Shown(state);
+		state.AddComponent<ScrollingCombatState>().time = 0.5f;
+		Host.PutAsset("CombatStateMessage", state);
+		GameObject text = Host.NewPrefab("ScrollText");
+		text.AddComponent<TextMesh>();
+		text.AddComponent<ScrollerTest>().time = 0.5f;
+		Host.PutAsset("ScrollText", text);
+		foreach (string kind in new[] { "AttackArrow", "AttackArrowBroken" })
+		{
+			GameObject arrow = Host.NewPrefab(kind);
+			ScrollingArrow a = arrow.AddComponent<ScrollingArrow>();
+			a.head = Make("head", arrow.transform).AddComponent<tk2dSprite>();
+			Shown(a.head.gameObject);
+			for (int i = 0; i < 20; i++) { a.tail[i] = Make("tail" + i, arrow.transform).AddComponent<tk2dSprite>(); Shown(a.tail[i].gameObject); }
+			Host.PutAsset(kind, arrow);
+		}
+	}
+
+	// The supply bar: buttons "0".."11" under bkg, each with its graphic, the toggle graphic and
+	// the cash label.
+	static SupplyDepotBar SupplyBar(Transform gui, string name, SupplyDepotBar.UnitReinforcements[] reinforcements)
+	{
+		GameObject g = Make(name, gui);
+		g.SetActive(false);
+		g.AddComponent<BoxCollider>();
+		GameObject bkg = Make("bkg", g.transform);
+		bkg.AddComponent<BoxCollider>();
+		for (int i = 0; i < 12; i++)
+		{
+			GameObject button = Make(i.ToString(), bkg.transform);
+			button.AddComponent<BoxCollider>();
+			tk2dUIItem item = button.AddComponent<tk2dUIItem>();
+			GameObject graphic = Make("graphic", button.transform);
+			graphic.AddComponent<tk2dUITweenItem>();
+			graphic.AddComponent<tk2dSprite>();
+			Text(graphic.transform, "cost");
+			item.sendMessageTarget = g;
+			item.SendMessageOnReleaseMethodName = "Clicked";
+			item.sendMessageArgument = i.ToString();
+		}
+		GameObject toggle = Make("ButtonGraphic_", g.transform);
+		toggle.AddComponent<tk2dSprite>();
+		Text(toggle.transform, "cash");
+		SupplyDepotBar bar = g.AddComponent<SupplyDepotBar>();
+		bar.bkg = bkg.transform;
+		bar.reinforcements = reinforcements;
+		return bar;
+	}
+
+	public Battle(System.Action<Battle> placeUnits = null, System.Action<Hexagon1[]> terrain = null)
+	{
+		Prefabs();
+		Scenes.Music();
+		GameObject tip = Make("Tooltip_Ability");
+		Text(Make("Title", tip.transform).transform, "text");
+		Text(tip.transform, "0");
+		Text(tip.transform, "2");
+		Shown(Make("bg", tip.transform.Find("2")));
+		Make("Truck_0").AddComponent<tk2dSprite>();
+		GameObject marker = Make("SelectedUnitPrefab");
+		marker.AddComponent<tk2dSprite>();
+		marker.AddComponent<tk2dSpriteAnimator>();
+		marker.AddComponent<SelectedUnitPrefab>();
+		Make("plane_crash").AddComponent<AudioSource>();
+
+		AbilitiesManager abilities = Make("AbilitiesManager").AddComponent<AbilitiesManager>();
+		abilities.abilities = new[] {
+			new AbilitiesManager.Ability { AbilityName = WarUnit.SpecialAbilities.Entrench, DefenseMultiplier = 1.5f, DamageMultiplierTank = 1, DamageMultiplierInfantry = 1, AmmoMultiplier = 1, SuccessRate = -1 },
+			new AbilitiesManager.Ability { AbilityName = WarUnit.SpecialAbilities.APCR, DamageMultiplierTank = 2, DamageMultiplierInfantry = 1, AmmoMultiplier = 2, DefenseMultiplier = 1, SuccessRate = -1, isAPCRAttack = true, isSpecialAbility = true },
+		};
+
+		GameObject cam = Make("Main Camera");
+		cam.tag = "MainCamera";
+		cam.transform.position = new Vector3(0.8f, -0.33f, -10);
+		Main = cam.AddComponent<Camera>();
+		Main.orthographicSize = 1;
+		cam.AddComponent<CameraScript>().margins = new Rect(-0.3f, -1f, 2.2f, 1.3f);
+		Host.MoveMouse(new Vector2(480, 320));
+		GameObject endTurn = Make("EndTurnButton", cam.transform, new Vector3(0, 0, 20));
+		tk2dUIItem endItem = endTurn.AddComponent<tk2dUIItem>();
+		Make("ButtonGraphic", endTurn.transform).AddComponent<tk2dSprite>();
+
+		GameObject gui = Make("CameraGUI");
+		gui.transform.position = new Vector3(100, 100, -10);
+		Gui = gui.AddComponent<Camera>();
+		Gui.orthographicSize = 1;
+		Make("EndTurnFrame", gui.transform, new Vector3(1, -1, 20)).AddComponent<EndButtonPosition>();
+
+		GameObject human = Make("Player_Human");
+		human.SetActive(false);
+		Human = human.AddComponent<HumanPlayer>();
+		Human.nation = WarUnit.Nation.German;
+		Human.cash = 400;
+		GameObject ai = Make("PlayerAI");
+		ai.SetActive(false);
+		AI = ai.AddComponent<AIPlayer>();
+		AI.nation = WarUnit.Nation.Russian;
+
+		GameObject mapObject = Make("HexMap");
+		mapObject.SetActive(false);
+		Hexagon1[] hexes = new Hexagon1[Rows * Columns];
+		for (int i = 0; i < Rows * Columns; i++)
+		{
+			GameObject h = Make("Hexagon" + i, mapObject.transform, HexPos(i / Columns, i % Columns));
+			h.AddComponent<tk2dSprite>().spriteId = 3;
+			h.AddComponent<Animation>();
+			h.AddComponent<BoxCollider>().size = new Vector3(0.28f, 0.2f, 0.02f);
+			hexes[i] = h.AddComponent<Hexagon1>();
+			Hexes.Add(h);
+		}
+		if (terrain != null) terrain(hexes);
+		Map = mapObject.AddComponent<HexMap>();
+		Map.rows = Rows;
+		Map.columns = Columns;
+
+		GameObject units = Make("Units");
+		Make("Soviet", units.transform);
+		if (placeUnits != null) placeUnits(this);
+
+		GameObject input = Make("InputManager");
+		GameObject igm = Make("IGMButton", cam.transform);
+		igm.SetActive(false);
+		InGameMenu menu = igm.AddComponent<InGameMenu>();
+		menu.igmButtons = Make("igmButtons", igm.transform);
+		menu.objectives = Text(igm.transform, "objectives");
+		menu.resume = Text(igm.transform, "resume");
+		menu.surrender = Text(igm.transform, "surrender");
+		menu.saveexit = Text(igm.transform, "saveexit");
+
+		SupplyDepotBar wide = SupplyBar(gui.transform, "SupplyDepotBar", new SupplyDepotBar.UnitReinforcements[0]);
+		Bar = SupplyBar(gui.transform, "SupplyDepotBar2", new SupplyDepotBar.UnitReinforcements[0]);
+
+		GameObject undo = Make("UndoButton", gui.transform);
+		undo.SetActive(false);
+		undo.AddComponent<BoxCollider>();
+		undo.AddComponent<tk2dUIItem>();
+		Make("ButtonGraphic", undo.transform);
+		undo.AddComponent<UndoSystem>();
+
+		GameObject om = Make("ObjectivesManager");
+		om.SetActive(false);
+		GameObject briefing = Make("Briefing", om.transform);
+		Make("ScrollableArea", briefing.transform).AddComponent<tk2dUIScrollableArea>();
+		Make("start", briefing.transform);
+		Text(Make("VictoryDecisive", om.transform).transform, "text");
+		Objectives = om.AddComponent<ObjectivesManager>();
+		Objectives.Briefing = briefing;
+		Objectives.guiSkin = ScriptableObject.CreateInstance<GUISkin>();
+		Objectives.objectives = new ObjectivesManager.Objective[0];
+
+		endItem.sendMessageTarget = mapObject;
+		endItem.SendMessageOnReleaseMethodName = "EndTurn";
+
+		human.SetActive(true);
+		ai.SetActive(true);
+		mapObject.SetActive(true);
+		foreach (Transform side in new[] { units.transform, units.transform.Find("Soviet") })
+			foreach (Transform u in side) u.gameObject.SetActive(true);
+		input.AddComponent<InputManager>();
+		igm.SetActive(true);
+		wide.gameObject.SetActive(true);
+		Bar.gameObject.SetActive(true);
+		undo.SetActive(true);
+		om.SetActive(true);
+	}
+
+	// A finger tap on a world point, as the player makes it: down for one frame, up the next.
+	public void Tap(Vector3 world)
+	{
+		Vector2 screen = Main.WorldToScreenPoint(world);
+		Host.MoveMouse(screen);
+		Host.Touch(new Touch { position = screen, phase = TouchPhase.Began });
+		Host.RunFrame();
+		Host.Touch(new Touch { position = screen, phase = TouchPhase.Ended });
+		Host.RunFrame();
+	}
+
+	public void TapHex(int row, int column) { Tap(HexPos(row, column)); }
+
+	public GameObject Hex(int row, int column) { return Hexes[row * Columns + column]; }
+
+	// Runs frames until every unit is idle again.
+	public void Settle(float most = 10)
+	{
+		float end = Time.time + most;
+		do Host.RunFrame(); while (Time.time < end && System.Array.Exists(Object.FindObjectsOfType<WarUnit>(), u => !u.IsIdle));
+		Host.RunSeconds(0.2f);
+	}
+
+	// What the briefing's start button does.
+	public void Start()
+	{
+		Host.RunFrame();
+		Objectives.StartMission("");
+		Host.RunSeconds(2.5f);
+	}
+}
