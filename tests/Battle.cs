@@ -64,7 +64,7 @@ public class Battle
 		Text(ui.transform, "att_cannon/att_cannon_text");
 		Text(ui.transform, "att_rifle/att_rifle_text");
 		Make("fuel", ui.transform);
-		ui.AddComponent<BoxCollider>();
+		ui.AddComponent<BoxCollider>().size = new Vector3(0.6f, 0.25f, 0.02f);
 		ui.AddComponent<UnitInterface>();
 		foreach (string icon in new[] { "Modifiers/Ammo", "Modifiers/Gas", "Modifiers/Suppressed", "Modifiers/Fatigued", "ATGrenade", "APCR" })
 			Shown(Scenes.Child(t, icon));
@@ -80,6 +80,12 @@ public class Battle
 		Make("Entrench", t).AddComponent<tk2dSprite>();
 
 		WarUnit unit = g.AddComponent<WarUnit>();
+		for (int i = 1; i <= 2; i++)
+		{
+			tk2dUIItem button = ui.transform.Find("Ability" + i).GetComponent<tk2dUIItem>();
+			button.sendMessageTarget = g;
+			button.SendMessageOnReleaseMethodName = "TriggerAbility" + i;
+		}
 		unit.nationType = nation;
 		unit.unitType = type;
 		unit.tankDamage = new[] { 40f, 20f };
@@ -178,7 +184,27 @@ public class Battle
 		return bar;
 	}
 
-	public Battle(System.Action<Battle> placeUnits = null, System.Action<Hexagon1[]> terrain = null)
+	// A city, station or depot on its hex, held by a side.
+	public static T Site<T>(Hexagon1 hex, WarUnit.Nation owner) where T : MonoBehaviour
+	{
+		T site = Make(typeof(T).Name, hex.transform).AddComponent<T>();
+		if (site is City) { ((City)(object)site).occupyingNation = owner; if (site is RailStation) hex.station = (RailStation)(object)site; else hex.city = (City)(object)site; }
+		else { SupplyDepot depot = (SupplyDepot)(object)site; depot.occupyingNation = owner; depot.reinforcements = new WarUnit[0]; depot.reinforcementsCosts = new int[0]; hex.depot = depot; }
+		return site;
+	}
+
+	// An objective as the inspector gives it (its constructor is private).
+	public static ObjectivesManager.Objective Objective(ObjectivesManager.ObjectiveType type, bool optional = false)
+	{
+		ObjectivesManager.Objective o = (ObjectivesManager.Objective)System.Activator.CreateInstance(typeof(ObjectivesManager.Objective), true);
+		o.objectiveType = type;
+		o.optional = optional;
+		o.targetUnit = new WarUnit[0];
+		o.targetCities = new City[0];
+		return o;
+	}
+
+	public Battle(System.Action<Battle> placeUnits = null, System.Action<Hexagon1[]> terrain = null, ObjectivesManager.Objective[] objectives = null)
 	{
 		Prefabs();
 		Scenes.Music();
@@ -277,7 +303,15 @@ public class Battle
 		Objectives = om.AddComponent<ObjectivesManager>();
 		Objectives.Briefing = briefing;
 		Objectives.guiSkin = ScriptableObject.CreateInstance<GUISkin>();
-		Objectives.objectives = new ObjectivesManager.Objective[0];
+		// One main objective unless a test gives others: eliminate every enemy.
+		Objectives.objectives = objectives ?? new[] { Objective(ObjectivesManager.ObjectiveType.EliminateAllEnemies) };
+		for (int i = 0; i < Objectives.objectives.Length; i++)
+		{
+			GameObject line = Make("Obj" + i, briefing.transform);
+			Shown(line);
+			Text(line.transform, "New Text");
+			Make("completed", line.transform);
+		}
 
 		endItem.sendMessageTarget = mapObject;
 		endItem.SendMessageOnReleaseMethodName = "EndTurn";

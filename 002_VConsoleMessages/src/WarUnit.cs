@@ -156,6 +156,7 @@ public class WarUnit : MonoBehaviour
         if (unitType == UnitType.Infantry)
             maxFuel = 0;
 		visitedHex = new int[100, 100];
+		ClearVisits();
         icon_ammo = transform.Find("Modifiers").transform.Find("Ammo").GetComponent<Renderer>();
         icon_gas = transform.Find("Modifiers").transform.Find("Gas").GetComponent<Renderer>();
         icon_suppressed = transform.Find("Modifiers").transform.Find("Suppressed").GetComponent<Renderer>();
