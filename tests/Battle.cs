@@ -223,6 +223,7 @@ public class Battle
 		AbilitiesManager abilities = Make("AbilitiesManager").AddComponent<AbilitiesManager>();
 		abilities.abilities = new[] {
 			new AbilitiesManager.Ability { AbilityName = WarUnit.SpecialAbilities.Entrench, DefenseMultiplier = 1.5f, DamageMultiplierTank = 1, DamageMultiplierInfantry = 1, AmmoMultiplier = 1, SuccessRate = -1 },
+			new AbilitiesManager.Ability { AbilityName = WarUnit.SpecialAbilities.Smoke, DefenseMultiplier = 1, DamageMultiplierTank = 1, DamageMultiplierInfantry = 1, AmmoMultiplier = 1, SuccessRate = -1 },
 			new AbilitiesManager.Ability { AbilityName = WarUnit.SpecialAbilities.APCR, DamageMultiplierTank = 2, DamageMultiplierInfantry = 1, AmmoMultiplier = 2, DefenseMultiplier = 1, SuccessRate = -1, isAPCRAttack = true, isSpecialAbility = true },
 		};
 
