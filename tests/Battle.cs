@@ -47,7 +47,7 @@ public class Battle
 	public static WarUnit UnitPrefab(string name, WarUnit.Nation nation, WarUnit.UnitType type, bool asset = false)
 	{
 		GameObject g = asset ? Host.NewPrefab(name) : Make(name);
-		g.SetActive(false);
+		if (!asset) g.SetActive(false);
 		Transform t = g.transform;
 		g.AddComponent<tk2dSprite>();
 		BoxCollider box = g.AddComponent<BoxCollider>();
@@ -142,6 +142,20 @@ public class Battle
 		text.AddComponent<TextMesh>();
 		text.AddComponent<ScrollerTest>().time = 0.5f;
 		Host.PutAsset("ScrollText", text);
+		foreach (string plane in new[] { "FighterPlane", "SupplyPlane_2", "SupplyPlane" })
+		{
+			GameObject prefab = Host.NewPrefab(plane);
+			prefab.AddComponent<tk2dSprite>();
+			prefab.AddComponent<AudioSource>();
+			if (plane == "FighterPlane") prefab.AddComponent<FighterPlane>(); else prefab.AddComponent<SupplyPlane>().destination = new List<Vector2>();
+			Host.PutAsset(plane, prefab);
+		}
+		GameObject drop = Host.NewPrefab("ParatroopersAir");
+		drop.AddComponent<SupplyParatrooper>();
+		Host.PutAsset("ParatroopersAir", drop);
+		GameObject crate = Host.NewPrefab("SupplyPara");
+		crate.AddComponent<SupplyPara>();
+		Host.PutAsset("SupplyPara", crate);
 		foreach (string kind in new[] { "AttackArrow", "AttackArrowBroken" })
 		{
 			GameObject arrow = Host.NewPrefab(kind);
@@ -160,6 +174,10 @@ public class Battle
 		GameObject g = Make(name, gui);
 		g.SetActive(false);
 		g.AddComponent<BoxCollider>();
+		tk2dUIItem opener = g.AddComponent<tk2dUIItem>();
+		opener.sendMessageTarget = g;
+		opener.SendMessageOnReleaseMethodName = "Toggle";
+		opener.sendMessageArgument = "FinishToggle";
 		GameObject bkg = Make("bkg", g.transform);
 		bkg.AddComponent<BoxCollider>();
 		for (int i = 0; i < 12; i++)
@@ -204,7 +222,7 @@ public class Battle
 		return o;
 	}
 
-	public Battle(System.Action<Battle> placeUnits = null, System.Action<Hexagon1[]> terrain = null, ObjectivesManager.Objective[] objectives = null)
+	public Battle(System.Action<Battle> placeUnits = null, System.Action<Hexagon1[]> terrain = null, ObjectivesManager.Objective[] objectives = null, SupplyDepotBar.UnitReinforcements[] reinforcements = null)
 	{
 		Prefabs();
 		Scenes.Music();
@@ -218,7 +236,7 @@ public class Battle
 		marker.AddComponent<tk2dSprite>();
 		marker.AddComponent<tk2dSpriteAnimator>();
 		marker.AddComponent<SelectedUnitPrefab>();
-		Make("plane_crash").AddComponent<AudioSource>();
+		Make("plane_crash").AddComponent<AudioSource>().clip = Host.MakeClip("crash", 5);
 
 		AbilitiesManager abilities = Make("AbilitiesManager").AddComponent<AbilitiesManager>();
 		abilities.abilities = new[] {
@@ -285,16 +303,6 @@ public class Battle
 		menu.surrender = Text(igm.transform, "surrender");
 		menu.saveexit = Text(igm.transform, "saveexit");
 
-		SupplyDepotBar wide = SupplyBar(gui.transform, "SupplyDepotBar", new SupplyDepotBar.UnitReinforcements[0]);
-		Bar = SupplyBar(gui.transform, "SupplyDepotBar2", new SupplyDepotBar.UnitReinforcements[0]);
-
-		GameObject undo = Make("UndoButton", gui.transform);
-		undo.SetActive(false);
-		undo.AddComponent<BoxCollider>();
-		undo.AddComponent<tk2dUIItem>();
-		Make("ButtonGraphic", undo.transform);
-		undo.AddComponent<UndoSystem>();
-
 		GameObject om = Make("ObjectivesManager");
 		om.SetActive(false);
 		GameObject briefing = Make("Briefing", om.transform);
@@ -313,6 +321,17 @@ public class Battle
 			Text(line.transform, "New Text");
 			Make("completed", line.transform);
 		}
+
+		// The objectives come first in the scene, so their Start switches the wide bar off before it starts.
+		SupplyDepotBar wide = SupplyBar(gui.transform, "SupplyDepotBar", new SupplyDepotBar.UnitReinforcements[0]);
+		Bar = SupplyBar(gui.transform, "SupplyDepotBar2", reinforcements ?? new SupplyDepotBar.UnitReinforcements[0]);
+
+		GameObject undo = Make("UndoButton", gui.transform);
+		undo.SetActive(false);
+		undo.AddComponent<BoxCollider>();
+		undo.AddComponent<tk2dUIItem>();
+		Make("ButtonGraphic", undo.transform);
+		undo.AddComponent<UndoSystem>();
 
 		endItem.sendMessageTarget = mapObject;
 		endItem.SendMessageOnReleaseMethodName = "EndTurn";
