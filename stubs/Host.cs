@@ -45,10 +45,11 @@ namespace StandIn
 
 		public static void RunFrame() { Engine.RunFrame(); }
 		public static void RunFrames(int count) { for (int i = 0; i < count; i++) Engine.RunFrame(); }
+		// Player time, which runs on while the game's time scale is 0.
 		public static void RunSeconds(float seconds)
 		{
-			float end = Time.time + seconds;
-			while (Time.time < end && !QuitRequested) Engine.RunFrame();
+			float end = Time.unscaledTime + seconds;
+			while (Time.unscaledTime < end && !QuitRequested) Engine.RunFrame();
 		}
 		public static bool QuitRequested { get { return Application.quitRequested; } }
 

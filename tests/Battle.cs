@@ -222,7 +222,7 @@ public class Battle
 		return o;
 	}
 
-	public Battle(System.Action<Battle> placeUnits = null, System.Action<Hexagon1[]> terrain = null, ObjectivesManager.Objective[] objectives = null, SupplyDepotBar.UnitReinforcements[] reinforcements = null)
+	public Battle(System.Action<Battle> placeUnits = null, System.Action<Hexagon1[]> terrain = null, ObjectivesManager.Objective[] objectives = null, SupplyDepotBar.UnitReinforcements[] reinforcements = null, bool withUnitManager = false)
 	{
 		Prefabs();
 		Scenes.Music();
@@ -261,6 +261,36 @@ public class Battle
 		Gui = gui.AddComponent<Camera>();
 		Gui.orthographicSize = 1;
 		Make("EndTurnFrame", gui.transform, new Vector3(1, -1, 20)).AddComponent<EndButtonPosition>();
+
+		// The objectives come first in the scene: their Start reads the resume flag before the
+		// human side's Start clears it, and switches the wide bar off before it starts.
+		GameObject om = Make("ObjectivesManager");
+		om.SetActive(false);
+		GameObject briefing = Make("Briefing", om.transform);
+		Make("ScrollableArea", briefing.transform).AddComponent<tk2dUIScrollableArea>();
+		Make("start", briefing.transform);
+		Text(Make("VictoryDecisive", om.transform).transform, "text");
+		GameObject victory = Make("VictoryText", om.transform);
+		foreach (string stat in new[] { "Statistics1/DamageDoneText", "Statistics1/DamageReceivedText", "Statistics1/UnitsKilledText", "Statistics1/UnitsLostText", "Statistics2/ReinforcementText", "Statistics2/TurnsText", "Statistics3/PrestigeText" })
+			Text(victory.transform, stat);
+		victory.SetActive(false);
+		Objectives = om.AddComponent<ObjectivesManager>();
+		Objectives.Briefing = briefing;
+		Objectives.guiSkin = ScriptableObject.CreateInstance<GUISkin>();
+		// One main objective unless a test gives others: eliminate every enemy.
+		Objectives.objectives = objectives ?? new[] { Objective(ObjectivesManager.ObjectiveType.EliminateAllEnemies) };
+		for (int i = 0; i < Objectives.objectives.Length; i++)
+		{
+			GameObject line = Make("Obj" + i, briefing.transform);
+			Shown(line);
+			Text(line.transform, "New Text");
+			Make("completed", line.transform);
+			GameObject won = Make("Obj" + i, victory.transform);
+			Shown(won);
+			Text(won.transform, "New Text");
+			Make("completed", won.transform);
+		}
+		Objectives.victoryText = victory;
 
 		GameObject human = Make("Player_Human");
 		human.SetActive(false);
@@ -302,27 +332,10 @@ public class Battle
 		menu.resume = Text(igm.transform, "resume");
 		menu.surrender = Text(igm.transform, "surrender");
 		menu.saveexit = Text(igm.transform, "saveexit");
+		Scenes.Button(cam.transform, "IGMButton", igm, "Pause");
+		foreach (string action in new[] { "Resume", "Objectives", "Restart", "MainMenu", "SaveExit" })
+			Scenes.Button(menu.igmButtons.transform, action, igm, action);
 
-		GameObject om = Make("ObjectivesManager");
-		om.SetActive(false);
-		GameObject briefing = Make("Briefing", om.transform);
-		Make("ScrollableArea", briefing.transform).AddComponent<tk2dUIScrollableArea>();
-		Make("start", briefing.transform);
-		Text(Make("VictoryDecisive", om.transform).transform, "text");
-		Objectives = om.AddComponent<ObjectivesManager>();
-		Objectives.Briefing = briefing;
-		Objectives.guiSkin = ScriptableObject.CreateInstance<GUISkin>();
-		// One main objective unless a test gives others: eliminate every enemy.
-		Objectives.objectives = objectives ?? new[] { Objective(ObjectivesManager.ObjectiveType.EliminateAllEnemies) };
-		for (int i = 0; i < Objectives.objectives.Length; i++)
-		{
-			GameObject line = Make("Obj" + i, briefing.transform);
-			Shown(line);
-			Text(line.transform, "New Text");
-			Make("completed", line.transform);
-		}
-
-		// The objectives come first in the scene, so their Start switches the wide bar off before it starts.
 		SupplyDepotBar wide = SupplyBar(gui.transform, "SupplyDepotBar", new SupplyDepotBar.UnitReinforcements[0]);
 		Bar = SupplyBar(gui.transform, "SupplyDepotBar2", reinforcements ?? new SupplyDepotBar.UnitReinforcements[0]);
 
@@ -339,6 +352,24 @@ public class Battle
 		human.SetActive(true);
 		ai.SetActive(true);
 		mapObject.SetActive(true);
+		if (withUnitManager)
+		{
+			// The scene's unit list, which a resumed game replaces with the saved units.
+			GameObject managerObject = Make("UnitManager");
+			managerObject.SetActive(false);
+			UnitManager manager = managerObject.AddComponent<UnitManager>();
+			manager.rows = Rows;
+			manager.columns = Columns;
+			List<UnitManager.Unit> listed = new List<UnitManager.Unit>();
+			foreach (Transform side in new[] { units.transform, units.transform.Find("Soviet") })
+				foreach (Transform u in side)
+				{
+					WarUnit w = u.GetComponent<WarUnit>();
+					if (w != null) listed.Add(new UnitManager.Unit { unit = w, position = new Vector2(w.row, w.column), team = w.nationType });
+				}
+			manager.units = listed.ToArray();
+			managerObject.SetActive(true);
+		}
 		foreach (Transform side in new[] { units.transform, units.transform.Find("Soviet") })
 			foreach (Transform u in side) u.gameObject.SetActive(true);
 		input.AddComponent<InputManager>();
@@ -348,6 +379,17 @@ public class Battle
 		undo.SetActive(true);
 		om.SetActive(true);
 	}
+
+	// The battle as the named scene: loading that scene places it again.
+	public static Battle InScene(string scene, System.Func<Battle> place)
+	{
+		Battle placed = null;
+		Host.AddScene(scene, () => placed = place());
+		Host.StartScene(scene);
+		return placed;
+	}
+
+	public static Battle Current;
 
 	// A finger tap on a world point, as the player makes it: down for one frame, up the next.
 	public void Tap(Vector3 world)
@@ -367,8 +409,8 @@ public class Battle
 	// Runs frames until every unit is idle again.
 	public void Settle(float most = 10)
 	{
-		float end = Time.time + most;
-		do Host.RunFrame(); while (Time.time < end && System.Array.Exists(Object.FindObjectsOfType<WarUnit>(), u => !u.IsIdle));
+		float end = Time.unscaledTime + most;
+		do Host.RunFrame(); while (Time.unscaledTime < end && System.Array.Exists(Object.FindObjectsOfType<WarUnit>(), u => !u.IsIdle));
 		Host.RunSeconds(0.2f);
 	}
 
