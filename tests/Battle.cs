@@ -8,7 +8,8 @@ using UnityEngine;
 // their Awake sees the inspector values, as in a loaded scene.
 public class Battle
 {
-	public const int Rows = 4, Columns = 6;
+	// The map's size; the tutorial's map is larger.
+	public static int Rows = 4, Columns = 6;
 	public HexMap Map;
 	public HumanPlayer Human;
 	public AIPlayer AI;
@@ -250,7 +251,8 @@ public class Battle
 		cam.transform.position = new Vector3(0.8f, -0.33f, -10);
 		Main = cam.AddComponent<Camera>();
 		Main.orthographicSize = 1;
-		cam.AddComponent<CameraScript>().margins = new Rect(-0.3f, -1f, 2.2f, 1.3f);
+		cam.AddComponent<CameraScript>().margins = new Rect(-0.3f, -Rows * 0.22f - 0.2f, Columns * 0.3f + 0.6f, Rows * 0.22f + 0.4f);
+		cam.AddComponent<TooltipHandler>();
 		Host.MoveMouse(new Vector2(480, 320));
 		GameObject endTurn = Make("EndTurnButton", cam.transform, new Vector3(0, 0, 20));
 		tk2dUIItem endItem = endTurn.AddComponent<tk2dUIItem>();

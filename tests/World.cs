@@ -10,7 +10,7 @@ public abstract class World : IDisposable
 {
 	protected readonly string Folder = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
 
-	protected World() { Host.Reset(Folder); UnityEngine.Random.InitState(1); }
+	protected World() { Host.Reset(Folder); UnityEngine.Random.InitState(1); Battle.Rows = 4; Battle.Columns = 6; }
 
 	public void Dispose() { try { Directory.Delete(Folder, true); } catch (IOException) { } }
 }
