@@ -391,7 +391,6 @@ public class Battle
 		return placed;
 	}
 
-	public static Battle Current;
 
 	// A finger tap on a world point, as the player makes it: down for one frame, up the next.
 	public void Tap(Vector3 world)

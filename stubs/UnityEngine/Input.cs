@@ -62,7 +62,6 @@ namespace UnityEngine
 
 		public static int touchCount { get { return touchArray.Length; } }
 		public static Touch GetTouch(int index) { return touchArray[index]; }
-		public static Touch[] touches { get { return touchArray.ToArray(); } }
 	}
 
 	public enum KeyCode

@@ -52,8 +52,6 @@ namespace UnityEngine
 		public static bool isPlaying { get { return true; } }
 		public static string persistentDataPath { get { return persistentPath; } }
 		public static string dataPath { get { return dataFolder; } }
-		public static int targetFrameRate = -1;
-		public static bool runInBackground;
 
 		[Obsolete("Use logMessageReceived")]
 		public static void RegisterLogCallback(LogCallback handler) { logCallback = handler; }
@@ -99,7 +97,6 @@ namespace UnityEngine
 		public static int width { get { return w; } }
 		public static int height { get { return h; } }
 		public static bool fullScreen;
-		public static float dpi { get { return 96; } }
 		public static Resolution currentResolution { get { return new Resolution { width = w, height = h, refreshRate = 60 }; } }
 		public static void SetResolution(int width, int height, bool fullscreen) { SetResolution(width, height, fullscreen, 0); }
 		public static void SetResolution(int width, int height, bool fullscreen, int preferredRefreshRate)

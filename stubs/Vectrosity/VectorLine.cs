@@ -9,15 +9,11 @@ namespace Vectrosity
 	public class VectorLine
 	{
 		public Vector3[] points3;
-		public float lineWidth;
-		public LineType lineType;
 		readonly GameObject vectorObject;
 
 		public VectorLine(string name, Vector3[] points, Material material, float width, LineType lineType)
 		{
 			points3 = points;
-			lineWidth = width;
-			this.lineType = lineType;
 			vectorObject = new GameObject("Vector " + name);
 			vectorObject.AddComponent<MeshRenderer>();
 			this.material = material;

@@ -5,7 +5,6 @@ using UnityEngine;
 public class tk2dUIItem : MonoBehaviour
 {
 	public GameObject sendMessageTarget;
-	public string SendMessageOnClickMethodName = "";
 	public string SendMessageOnReleaseMethodName = "";
 	public string sendMessageArgument = "";
 	bool clickable = true;
@@ -17,9 +16,8 @@ public class tk2dUIItem : MonoBehaviour
 	internal bool Click()
 	{
 		if (!clickable || !isActiveAndEnabled || sendMessageTarget == null) return false;
-		foreach (string method in new[] { SendMessageOnClickMethodName, SendMessageOnReleaseMethodName })
-			if (!string.IsNullOrEmpty(method))
-				sendMessageTarget.SendMessage(method, string.IsNullOrEmpty(sendMessageArgument) ? null : sendMessageArgument, SendMessageOptions.DontRequireReceiver);
+		if (!string.IsNullOrEmpty(SendMessageOnReleaseMethodName))
+			sendMessageTarget.SendMessage(SendMessageOnReleaseMethodName, string.IsNullOrEmpty(sendMessageArgument) ? null : sendMessageArgument, SendMessageOptions.DontRequireReceiver);
 		return true;
 	}
 }
