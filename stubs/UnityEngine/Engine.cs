@@ -119,10 +119,9 @@ namespace UnityEngine
 			Each("FixedUpdate");
 			Each("Update");
 			RunInvokes();
-			RunRoutines(false);
+			RunRoutines();
 			Each("LateUpdate");
 			GUI.RunOnGUI(Live().Where(m => m.started && m.enabled && HasMessage(m, "OnGUI")).ToArray());
-			RunRoutines(true);
 			RunDestroys();
 			if (PendingLoad != null) { Action load = PendingLoad; PendingLoad = null; load(); }
 		}
@@ -158,23 +157,20 @@ namespace UnityEngine
 				if (cur is Coroutine) { Coroutine c = (Coroutine)cur; r.waitUntil = () => c.done; }
 				else if (cur is WaitForSeconds) { float until = Time.time + ((WaitForSeconds)cur).seconds; r.waitUntil = () => Time.time >= until; }
 				else if (cur is AsyncOperation) { AsyncOperation a = (AsyncOperation)cur; r.waitUntil = () => a.isDone; }
-				else if (cur is WaitForEndOfFrame) r.waitUntil = () => endOfFrame;
 				return;
 			}
 		}
 
-		static bool endOfFrame;
-		static void RunRoutines(bool atEndOfFrame)
+		// A routine resumes once a frame after Update, unless it stepped already this frame or
+		// still waits.
+		static void RunRoutines()
 		{
-			endOfFrame = atEndOfFrame;
 			foreach (Coroutine r in routines.ToArray())
 			{
-				if (r.done || r.steppedFrame == Time.frameCount && !atEndOfFrame) continue;
+				if (r.done || r.steppedFrame == Time.frameCount) continue;
 				if (r.owner == null || !r.owner.go.activeInHierarchy) { routines.Remove(r); r.done = true; continue; }
-				if (atEndOfFrame ? r.waitUntil != null && r.waitUntil() && r.stack.Peek().Current is WaitForEndOfFrame : r.waitUntil == null || r.waitUntil())
-					Step(r);
+				if (r.waitUntil == null || r.waitUntil()) Step(r);
 			}
-			endOfFrame = false;
 		}
 
 		internal static void StopRoutines(MonoBehaviour owner, Func<Coroutine, bool> which)
