@@ -192,13 +192,18 @@ public class TurnTests : World
 	public void TheAIFleesAFightItWouldLose()
 	{
 		WarUnit tank = null, enemy = null;
-		AITurn(bt =>
+		// Room to flee farther than its two moves.
+		Battle.Rows = 6;
+		Battle.Columns = 8;
+		Battle battle = AITurn(bt =>
 		{
 			tank = Battle.Unit("Tiger", WarUnit.Nation.German, WarUnit.UnitType.Tank, 1, 1);
 			tank.tankDamage = new[] { 400f, 200f };
 			enemy = Battle.Unit("T34", WarUnit.Nation.Russian, WarUnit.UnitType.Tank, 1, 3);
 		});
 		Assert.True(b(tank, enemy) > 2);
+		// The map holds the unit where its walk, cut to the moves it had, ended.
+		Assert.Same(enemy, battle.Map.GetWarUnitAtPos(enemy.row, enemy.column));
 		Assert.DoesNotContain(Console.Instance.events, e => e.Contains("attacked"));
 	}
 

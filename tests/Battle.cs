@@ -130,8 +130,11 @@ public class Battle
 			typeof(SoundManager).GetField(clip).SetValue(sm, Host.MakeClip(clip, 0.3f));
 		Host.PutAsset("SoundManager", sound);
 
-		foreach (string effect in new[] { "FireEffect", "Rifle", "DieEffect", "Shrapnel", "LevelUp", "ConquerCity", "Flak", "SmokeGrenade", "FireBurning", "FlamethrowerB", "PlaneShoot", "Parachute_diamond", "SmokeHurt", "DebrisTank", "DebrisInfantry" })
+		foreach (string effect in new[] { "FireEffect", "Rifle", "DieEffect", "Shrapnel", "LevelUp", "ConquerCity", "Flak", "SmokeGrenade", "FireBurning", "FlamethrowerB", "PlaneShoot", "Parachute_diamond", "SmokeHurt" })
 			Effect("Effects/" + effect, 0.2f);
+		// Debris stays, for PoolManager to put back and reuse.
+		foreach (string debris in new[] { "DebrisTank", "DebrisInfantry" })
+			Host.PutAsset("Effects/" + debris, Host.NewPrefab(debris));
 		Effect("Effects/KatushaRocket", 0.2f).AddComponent<KatushaFire>();
 
 		GameObject state = Host.NewPrefab("CombatStateMessage");

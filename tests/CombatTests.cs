@@ -34,6 +34,7 @@ public class CombatTests : World
 		b.Tap(tank.transform.position);
 		Assert.True(b.Map.hexagons[1, 2].isHighLighted);
 		Assert.Equal("-2.7", enemy.transform.Find("AttackUI/loss").GetComponent<TextMesh>().text);
+		Assert.Equal("-2.1", enemy.transform.Find("AttackUI/retaliation").GetComponent<TextMesh>().text);
 		b.Tap(enemy.transform.position);
 		b.Settle();
 
@@ -64,7 +65,12 @@ public class CombatTests : World
 	[Fact]
 	public void AUnitWhoseStrengthRunsOutDiesAndTheAttackerKeepsTheInitiative()
 	{
-		Battle b = Duel(2);
+		WarUnit rifles = null;
+		Battle b = Duel(2, bt =>
+		{
+			rifles = Battle.Unit("Rifles", WarUnit.Nation.Russian, WarUnit.UnitType.Infantry, 1, 0);
+			rifles.unitSize = 2;
+		});
 		Attack(b, tank, enemy);
 		Assert.True(enemy.isDying);
 		Assert.Null(b.Map.GetWarUnitAtPos(1, 2));
@@ -72,8 +78,20 @@ public class CombatTests : World
 		Assert.False(tank.isDoneAttackingThisTurn);
 		Host.RunSeconds(2.5f);
 		Assert.True(enemy == null);
+
+		// The tank's debris is back in its pool; the infantry's death throws its own.
+		b.Tap(rifles.transform.position);
+		bool infantryDebris = false;
+		for (int i = 0; i < 300 && !infantryDebris; i++)
+		{
+			Host.RunFrame();
+			infantryDebris = GameObject.Find("DebrisInfantry(Clone)") != null;
+		}
+		Assert.True(infantryDebris);
+		Assert.Null(GameObject.Find("DebrisTank(Clone)"));
+		Host.RunSeconds(2.5f);
 		Assert.True(b.Objectives.objectives[0].IsDone);
-		Assert.Equal("Pz2 attacked T34 from 100m for 400 damage .", Console.Instance.events.Single());
+		Assert.Equal(new[] { "Pz2 attacked T34 from 100m for 400 damage .", "Pz2 attacked Rifles from 100m for 600 damage ." }, Console.Instance.events);
 	}
 
 	[Fact]

@@ -50,6 +50,14 @@ public class LanguageTests : World
 			"Button.Sound", "Button.Difficulty", "Button.Confirm", "Button.ConfirmLong", "Button.ResetProfile", "Button.Back", "Button.NA",
 			"Difficulty_1", "Difficulty_2", "Difficulty_3", "Music", "SoundFx", "On", "Off", "ConfirmReset", "ClickToContinue", "Tips0.1", "Tips0.2" };
 		for (int i = 0; i < 18; i++) keys.Add("Tips" + i);
+		// The in-game menu, the hint bubbles and the unit panel's ability tooltips.
+		keys.AddRange(new[] { "Button.Objectives", "Button.Resume", "Button.Surrender", "Button.SaveExit",
+			"bubbleInfo_levelup", "bubbleInfo_initiative", "bubbleInfo_additionalUnits", "bubbleInfo_ambush", "bubbleInfo_fatigue" });
+		foreach (string hint in new[] { "bubbleInfo_TerrainBonus", "bubbleInfo_suppressed", "bubbleInfo_deflect", "bubbleInfo_BrokenArrow", "bubbleInfo_barbedWire",
+			"bubbleInfo_transportAbil", "bubbleInfo_flamethrower", "bubbleInfo_infantry", "bubbleInfo_artillery", "BubbleInfo_hurtUnit" })
+			keys.AddRange(new[] { hint, hint + "_Title" });
+		foreach (WarUnit.SpecialAbilities ability in System.Enum.GetValues(typeof(WarUnit.SpecialAbilities)))
+			if (ability != WarUnit.SpecialAbilities.None) keys.AddRange(new[] { "Abils_title_" + ability, "Abils_txt1_" + ability });
 		foreach (string key in keys) Assert.NotEqual("", TextManager.GetText(key));
 	}
 }

@@ -117,11 +117,12 @@ public class InGameMenuTests : World
 {
 	Battle b;
 	Transform menu;
+	WarUnit tank;
 
 	public InGameMenuTests()
 	{
 		PlayerPrefs.SetString("Level_Select", "Level_Select_Android");
-		b = Battle.InScene("mission_02_Alitus", () => new Battle(bt => Battle.Unit("Pz2", WarUnit.Nation.German, WarUnit.UnitType.Tank, 1, 1)));
+		b = Battle.InScene("mission_02_Alitus", () => new Battle(bt => tank = Battle.Unit("Pz2", WarUnit.Nation.German, WarUnit.UnitType.Tank, 1, 1)));
 		b.Start();
 		menu = GameObject.Find("CameraGUI/IGMButton").transform;
 	}
@@ -131,7 +132,14 @@ public class InGameMenuTests : World
 	[Fact]
 	public void PauseStopsTimeAndInputAndResumeGivesThemBack()
 	{
+		b.Tap(tank.transform.position);
+		b.TapHex(1, 3);
+		Host.RunFrames(3);
+		Assert.False(tank.IsIdle);
+		Vector3 walking = tank.transform.position;
 		Click("");
+		Host.RunSeconds(1);
+		Assert.Equal(walking, tank.transform.position);
 		Assert.Equal(0f, Time.timeScale);
 		Assert.False(InputManager.Instance.IsInputEnabled);
 		Assert.True(menu.Find("igmButtons").gameObject.activeSelf);
@@ -142,6 +150,9 @@ public class InGameMenuTests : World
 		Assert.True(InputManager.Instance.IsInputEnabled);
 		Assert.False(menu.Find("igmButtons").gameObject.activeSelf);
 		Assert.True(b.Bar.gameObject.activeSelf);
+		b.Settle();
+		Assert.True(tank.IsIdle);
+		Assert.NotEqual(walking, tank.transform.position);
 	}
 
 	[Fact]

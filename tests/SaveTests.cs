@@ -47,6 +47,7 @@ public class SaveResumeTests : World
 		Assert.Contains("<levelName>mission_02_Alitus</levelName>", File.ReadAllText(Path.Combine(Folder, GameSateData.fileName)));
 
 		Scenes.Button(new GameObject("LevelSelect").transform, "Resume", GameSateData.Instance.gameObject, "ResumeGame");
+		// The level select runs the game at time scale 1 again.
 		Time.timeScale = 1;
 		Host.Click(GameObject.Find("LevelSelect/Resume").GetComponent<tk2dUIItem>());
 		Assert.Equal(1, PlayerPrefs.GetInt("LoadedLevel"));

@@ -91,7 +91,8 @@ public class SoundTests : World
 		source.clip = Host.MakeClip("theme", 100);
 		Assert.Equal(0, source.volume);
 
-		Host.RunFrames(3);
+		// Three fixed steps of 0.02 s in four frames of 1/60 s.
+		Host.RunFrames(4);
 		Assert.True(source.isPlaying);
 		Assert.Equal(0.0006f, source.volume, 5);
 		Host.RunFrames(20);
@@ -122,16 +123,17 @@ public class CreditsTests : World
 		credits.movie0 = movie;
 		credits.speed = 100;
 
-		Host.RunFrames(10);
+		// Ten fixed steps of 0.02 s.
+		Host.RunSeconds(0.21f);
 		Assert.True(movie.activeSelf);
 		Assert.Equal(1.0f, credits.transform.position.y, 3);
 		Host.Touch(new Touch { phase = TouchPhase.Moved });
 		Host.RunFrames(2);
 		Assert.Equal(2.2f, credits.transform.position.y, 3);
 
-		Host.RunFrames(94);
+		Host.RunSeconds(1.75f);
 		Assert.Equal("", Application.loadedLevelName);
-		Host.RunFrames(4);
+		Host.RunSeconds(0.3f);
 		Assert.Equal("main_menu", Application.loadedLevelName);
 		Assert.Equal(0, PlayerPrefs.GetInt("EndGame"));
 	}

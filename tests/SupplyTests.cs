@@ -103,7 +103,7 @@ public class SupplyTests : World
 		Assert.Equal(250f, b.Human.cash);
 		FighterPlane plane = Object.FindObjectOfType<FighterPlane>();
 		Assert.NotNull(plane);
-		Host.RunSeconds(12);
+		Host.RunSeconds(15);
 		Assert.Equal(10 - 300 / 150f, enemy.unitSize, 3);
 		Assert.True(plane == null);
 	}

@@ -21,13 +21,13 @@ public class AttackUI : MonoBehaviour
 		damage /= target.AttackModifiers.DefenseMultiplier;
 		expectedLoss = Mathf.Min(target.unitSize, damage / target.Health);
 
-		// Return fire is at 0.8 of full damage, from what is left of this unit.
+		// Return fire is at 0.8 of full damage, from a unit that survives the hit. Its size counts
+		// before the hit, as the game lowers it only after the unit has fired back.
 		expectedRetaliation = 0;
-		float left = target.unitSize - expectedLoss;
-		if (!target.cannotRetaliate && target.ammo > 0 && left > 0 && !brokenArrow) {
+		if (!target.cannotRetaliate && target.ammo > 0 && target.unitSize - expectedLoss > 0 && !brokenArrow) {
 			int range = target.distanceFromDoer == 10000 ? 1 : target.distanceFromDoer;
 			float back = type == WarUnit.UnitType.Tank ? target.DamageTank(range) : type == WarUnit.UnitType.Infantry ? target.DamageInfantry(range) : target.DamageArtilery(range);
-			back = back * 0.8f * Mathf.CeilToInt(left) / (entrenched ? 1.25f : 1f) / defenseMult;
+			back = back * 0.8f * Mathf.CeilToInt(target.unitSize) / (entrenched ? 1.25f : 1f) / defenseMult;
 			expectedRetaliation = Mathf.Min(size, back / hp);
 		}
 

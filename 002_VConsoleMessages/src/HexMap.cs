@@ -1261,9 +1261,9 @@ public class HexMap : MonoBehaviour {
 		if(players[currentPlayer] == AIPlayer.Instance) {
 			if(selectedUnit.MoveTo(x, y, true))
 			{
-				// For Germans, the map records the hex that the AIController reports, not the one
-				// requested.
-				if(selectedUnit.nationType == WarUnit.Nation.German)
+				// For the AI side's units, the map records the hex that the AIController reports, not
+				// the one requested.
+				if(selectedUnit.nationType == AIPlayer.Instance.nation)
 				{
 					AIController c = selectedUnit.GetComponent<AIController>();
 					x = (int)c.moveTo.x;

@@ -22,7 +22,7 @@ public class PoolManager : MonoBehaviour
 	public float debrisSpeed = 1.5f;
 	public float debrisTime = 0.6f;
 
-	List<GameObject> debris = new List<GameObject>();
+	List<GameObject> tankDebris = new List<GameObject>(), infantryDebris = new List<GameObject>();
 	GameObject arrow, brokenArrow;
 
 	void Awake() {
@@ -52,7 +52,7 @@ public class PoolManager : MonoBehaviour
 	/// Debris flies off along dir from pos and is put back after debrisTime.
 	/// </summary>
 	public void InstantiateFlyingDebris(Vector3 pos, Vector3 dir, bool isTank) {
-		GameObject piece = Take(debris, isTank ? "Effects/DebrisTank" : "Effects/DebrisInfantry");
+		GameObject piece = isTank ? Take(tankDebris, "Effects/DebrisTank") : Take(infantryDebris, "Effects/DebrisInfantry");
 		piece.transform.position = pos;
 		Hashtable fly = new Hashtable();
 		fly.Add("position", pos + dir.normalized * debrisSpeed * debrisTime);

@@ -637,7 +637,7 @@ public class VConsole : MonoBehaviour {
 		// after it until its routine ends.
 		foreach(string s in SplitCommands(inputText)) {
 
-			if(s.Length == 0) {
+			if(s.Trim().Length == 0) {
 				continue;
 			}
 			

@@ -1,6 +1,7 @@
 // Stand-in for the Unity player's inside: the scene's objects, the life cycle in Unity's order
-// (Awake, OnEnable, Start, FixedUpdate, Update, coroutines and Invoke, LateUpdate, OnGUI, then
-// Destroy and scene loads at the end of the frame), messages found by name, and Instantiate.
+// (Awake, OnEnable, Start, FixedUpdate in fixedDeltaTime steps of the scaled time, Update,
+// coroutines and Invoke, LateUpdate, OnGUI, then Destroy and scene loads at the end of the frame),
+// messages found by name, and Instantiate.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -116,7 +117,13 @@ namespace UnityEngine
 			Time.BeginFrame();
 			Input.BeginFrame();
 			RunStarts();
-			Each("FixedUpdate");
+			// As many fixed steps as whole fixedDeltaTimes of game time have passed: none while
+			// the time scale is 0.
+			while (Time.fixedTime + Time.fixedDeltaTime <= Time.time)
+			{
+				Time.fixedTime += Time.fixedDeltaTime;
+				Each("FixedUpdate");
+			}
 			Each("Update");
 			RunInvokes();
 			RunRoutines();

@@ -17,6 +17,8 @@ namespace UnityEngine
 		public static float unscaledDeltaTime { get; private set; }
 		public static float timeScale = 1;
 		public static float fixedDeltaTime = 0.02f;
+		// The game time up to which fixed steps have run: they follow the scaled time.
+		internal static float fixedTime;
 		public static int frameCount { get; private set; }
 		public static float realtimeSinceStartup { get { return unscaledTime; } }
 		public static float timeSinceLevelLoad { get { return time - levelLoadTime; } }
@@ -32,7 +34,7 @@ namespace UnityEngine
 		}
 		internal static void Reset()
 		{
-			time = deltaTime = unscaledTime = unscaledDeltaTime = levelLoadTime = 0;
+			time = fixedTime = deltaTime = unscaledTime = unscaledDeltaTime = levelLoadTime = 0;
 			timeScale = 1; fixedDeltaTime = 0.02f; frameCount = 0;
 		}
 	}
