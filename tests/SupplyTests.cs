@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Collections.Generic;
 using StandIn;
 using UnityEngine;
 using Xunit;
@@ -50,6 +51,19 @@ public class SupplyTests : World
 		Assert.False(Host.Click(b.Bar.tButtons[2]));
 		Assert.True(Host.Click(b.Bar.tButtons[3]));
 		Assert.Equal("120", b.Bar.transform.Find("ButtonGraphic_/cash").GetComponent<TextMesh>().text);
+	}
+
+	[Fact]
+	public void AUnitReinforcementsTooltipStartsHiddenWithItsPrefabsNumbers()
+	{
+		List<string> errors = new List<string>();
+		Application.logMessageReceived += (text, stack, type) => { if (type == LogType.Exception) errors.Add(text); };
+		Battle b = Supplied();
+		Transform tooltip = b.Bar.tButtons[1].transform.Find("Tooltip");
+		Assert.Empty(errors);
+		Assert.False(tooltip.gameObject.activeSelf);
+		string Number(string bar) => tooltip.Find(bar + "/Number").GetComponent<TextMesh>().text;
+		Assert.Equal(("40", "60", "100", "2"), (Number("0 vsArmor"), Number("1 vsInfantry"), Number("3 HP"), Number("4 Range")));
 	}
 
 	[Fact]

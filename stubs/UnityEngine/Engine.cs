@@ -1,7 +1,9 @@
 // Stand-in for the Unity player's inside: the scene's objects, the life cycle in Unity's order
 // (Awake, OnEnable, Start, FixedUpdate in fixedDeltaTime steps of the scaled time, Update,
 // coroutines and Invoke, LateUpdate, OnGUI, then Destroy and scene loads at the end of the frame),
-// messages found by name, and Instantiate.
+// messages found by name, and Instantiate. As Unity's serializer does, a script made by AddComponent
+// gets an instance in each null serialized field of a [Serializable] class, made without a
+// constructor where the class has no parameterless one; Instantiate copies such values the same way.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -358,6 +360,21 @@ namespace UnityEngine
 				|| t.IsValueType && t.Assembly == engineAssembly || t.IsDefined(typeof(SerializableAttribute), false) && !typeof(Delegate).IsAssignableFrom(t);
 		}
 
+		internal static void FillSerialized(Component c)
+		{
+			for (Type t = c.GetType(); t.Assembly != engineAssembly; t = t.BaseType)
+				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+					if ((f.IsPublic && !f.IsNotSerialized || f.IsDefined(typeof(SerializeField), false)) && !f.IsInitOnly && f.FieldType.IsClass
+						&& f.FieldType.Assembly != typeof(string).Assembly && f.FieldType.IsDefined(typeof(SerializableAttribute), false) && f.GetValue(c) == null)
+						f.SetValue(c, NewSerialized(f.FieldType));
+		}
+
+		static object NewSerialized(Type t)
+		{
+			return t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+				? Activator.CreateInstance(t, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
+		}
+
 		static object CopyValue(object v, Dictionary<object, object> map, bool engineType, int depth)
 		{
 			if (v == null || v is string || v.GetType().IsValueType && !(v is IList)) return v;
@@ -376,7 +393,7 @@ namespace UnityEngine
 				foreach (object e in (IList)v) n.Add(CopyValue(e, map, false, depth + 1));
 				return n;
 			}
-			object copy = Activator.CreateInstance(v.GetType(), true);
+			object copy = NewSerialized(v.GetType());
 			foreach (FieldInfo f in v.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
 				if (!f.IsNotSerialized) f.SetValue(copy, CopyValue(f.GetValue(v), map, false, depth + 1));
 			return copy;

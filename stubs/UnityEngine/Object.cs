@@ -124,6 +124,7 @@ namespace UnityEngine
 				if (GetComponent(r.m_Type0) == null) AddComponent(r.m_Type0);
 			Component c = (Component)Activator.CreateInstance(type, true);
 			c.go = this;
+			Engine.FillSerialized(c);
 			components.Add(c);
 			if (activeInHierarchy) Engine.Awaken(c);
 			return c;
