@@ -345,12 +345,14 @@ namespace UnityEngine
 				bool engineType = t.Assembly == engineAssembly;
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
-					if (!engineType && !(f.IsPublic && !f.IsNotSerialized || f.IsDefined(typeof(SerializeField), false))) continue;
+					if (!engineType && !Serialized(f)) continue;
 					if (f.IsInitOnly && !engineType || !engineType && !Serializable(f.FieldType)) continue;
 					f.SetValue(to, CopyValue(f.GetValue(from), map, engineType, 0));
 				}
 			}
 		}
+
+		static bool Serialized(FieldInfo f) { return f.IsPublic && !f.IsNotSerialized || f.IsDefined(typeof(SerializeField), false); }
 
 		static bool Serializable(Type t)
 		{
@@ -364,7 +366,7 @@ namespace UnityEngine
 		{
 			for (Type t = c.GetType(); t.Assembly != engineAssembly; t = t.BaseType)
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-					if ((f.IsPublic && !f.IsNotSerialized || f.IsDefined(typeof(SerializeField), false)) && !f.IsInitOnly && f.FieldType.IsClass
+					if (Serialized(f) && !f.IsInitOnly && f.FieldType.IsClass
 						&& f.FieldType.Assembly != typeof(string).Assembly && f.FieldType.IsDefined(typeof(SerializableAttribute), false) && f.GetValue(c) == null)
 						f.SetValue(c, NewSerialized(f.FieldType));
 		}
