@@ -31,7 +31,6 @@ public class FPS : MonoBehaviour
 		else
 		{
 			timeleft = updateInterval;
-			Destroy(gameObject);
 		}
 	}
 
