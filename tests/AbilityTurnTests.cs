@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using StandIn;
 using UnityEngine;
@@ -83,6 +84,19 @@ public class AbilityTests : World
 		Assert.True(tank.IsCamouflaged);
 		Assert.Equal(-3, tank.movementLeft);
 		Assert.Equal("cammo", tank.sprite.CurrentSprite.name);
+
+		// Back in range, the enemy is fired on directly from cover.
+		b.Map.MovedWarUnit(3, 5, 1, 3, enemy);
+		enemy.row = 1; enemy.column = 3;
+		List<string> errors = new List<string>();
+		Application.logMessageReceived += (text, stack, type) => { if (type == LogType.Exception) errors.Add(text); };
+		b.Tap(tank.transform.position);
+		b.Tap(enemy.transform.position);
+		b.Settle();
+		Assert.Empty(errors);
+		Assert.False(tank.IsCamouflaged);
+		// From cover the first shot takes the range-1 entry: 40 × 10 at 200m.
+		Assert.Contains("Pz2 attacked T34 from 200m for 400 damage .", Console.Instance.events);
 	}
 
 	[Fact]
@@ -205,6 +219,13 @@ public class TurnTests : World
 		// The map holds the unit where its walk, cut to the moves it had, ended.
 		Assert.Same(enemy, battle.Map.GetWarUnitAtPos(enemy.row, enemy.column));
 		Assert.DoesNotContain(Console.Instance.events, e => e.Contains("attacked"));
+
+		// Planned with one move left, the flight goes one hex.
+		battle.Map.SetUnit(enemy);
+		enemy.movementLeft = 1;
+		AIController plan = enemy.GetComponent<AIController>();
+		plan.MoveAtEnemy2(tank.row, tank.column, enemy.row, enemy.column, -3);
+		Assert.Equal(1, battle.Map.ManhattanDistance(enemy.row, enemy.column, (int)plan.moveTo.x, (int)plan.moveTo.y));
 	}
 
 	static int b(WarUnit a, WarUnit c) { return HexMap.Instance.ManhattanDistance(a.row, a.column, c.row, c.column); }

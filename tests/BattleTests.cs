@@ -129,6 +129,25 @@ public class MoveTests : World
 	}
 
 	[Fact]
+	public void AMineHexDamagesTheUnitThatEntersIt()
+	{
+		WarUnit tank = null;
+		Battle b = new Battle(bt => tank = Battle.Unit("Pz2", WarUnit.Nation.German, WarUnit.UnitType.Tank, 2, 1),
+			hexes => hexes[2 * Battle.Columns + 2].hexType = HexMap.HexType.Minefields);
+		b.Start();
+		tank.deflectAgainstTank = 30;
+		b.Tap(tank.transform.position);
+		b.TapHex(2, 2);
+		b.Settle();
+		Assert.Equal((2, 2), (tank.row, tank.column));
+		// A quarter of the size: 10 / 4 × 150 = 375 of 1500.
+		Assert.Equal(7.5f, tank.unitSize);
+		// The life bar shows the part of a point left: half of its 13 at 7.5.
+		Host.RunSeconds(1);
+		Assert.Equal(6.5f, tank.transform.Find("UnitParamsUI/life_bar").GetComponent<tk2dSlicedSprite>().dimensions.y, 1);
+	}
+
+	[Fact]
 	public void AUnitWithoutFuelOrOnItsLastMoveGoesNoFurther()
 	{
 		WarUnit tank = null;

@@ -129,6 +129,16 @@ public class CombatTests : World
 	}
 
 	[Fact]
+	public void ATargetOnTheTopRowFallsBackAlongItNotOffTheMap()
+	{
+		Battle b = Duel(10, bt => enemy.row = 0);
+		tank.tankDamage = new[] { 100f };
+		Attack(b, tank, enemy);
+		Assert.True(enemy.combatState.IsEnabled(WarUnit.CombatStates.Supressed));
+		Assert.Equal((0, 3), (enemy.row, enemy.column));
+	}
+
+	[Fact]
 	public void ASixthUnitAlongsideMakesTheTargetSurrender()
 	{
 		WarUnit mover = null;
@@ -161,6 +171,30 @@ public class CombatTests : World
 		Assert.Equal(10f, enemy.unitSize);
 		Assert.Equal(5, tank.ammo);
 		Assert.Contains("<color=#960000ff>Pz2 missed. </color>", Console.Instance.events);
+
+		// A German unit's next shot after a miss hits.
+		tank.isDoneAttackingThisTurn = false;
+		Attack(b, tank, enemy);
+		Assert.True(enemy.unitSize < 10);
+		Assert.Contains(Console.Instance.events, e => e.StartsWith("Pz2 attacked T34 from 200m"));
+	}
+
+	[Fact]
+	public void AnEnemyBeyondTheRangeForItsKindIsNotMarkedAttackable()
+	{
+		WarUnit rifles = null;
+		Battle b = new Battle(bt =>
+		{
+			tank = Battle.Unit("Pz2", WarUnit.Nation.German, WarUnit.UnitType.Tank, 1, 1);
+			tank.infantryDamage = new[] { 60f };
+			rifles = Battle.Unit("Rifles", WarUnit.Nation.Russian, WarUnit.UnitType.Infantry, 1, 3);
+		});
+		b.Start();
+		b.Tap(tank.transform.position);
+		Assert.False(rifles.transform.Find("AttackUI").gameObject.activeSelf);
+		b.Tap(rifles.transform.position);
+		b.Settle();
+		Assert.Equal(10f, rifles.unitSize);
 	}
 
 	[Fact]

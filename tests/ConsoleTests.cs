@@ -52,6 +52,7 @@ public class ConsoleTests : World
 		Assert.Equal(new[] { "> log Errors false", "Errors are now hidden" }, Run("log Errors false"));
 		Assert.Equal(new[] { "> echo a", "a", ">  echo b", "b" }, Run("echo a; echo b"));
 		Assert.Equal(new[] { "> echo Kharkov", "Kharkov" }, Run("echo Kharkov; "));
+		Assert.Equal(new[] { "> echo  hello", "hello" }, Run("echo  hello"));
 		Assert.Equal(new[] { "> echo \"a; b\" ", "a; b" }, Run("echo \"a; b\" "));
 		Assert.Equal(new[] { "> echo \\\"x", "\"x" }, Run("echo \\\"x"));
 		Assert.Equal(new[] { "> echo a ", "a" }, Run("echo a // echo b"));

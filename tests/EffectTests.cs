@@ -102,8 +102,8 @@ public class EffectTests : World
 
 		Assert.False(withoutText.enabled);
 		Assert.True(withoutText != null);
-		Assert.True(hud == null);
 		Host.RunSeconds(1);
 		Assert.Equal("60.00", withText.GetComponent<GUIText>().text);
+		Assert.Equal("60 fps", hud.GetComponent<GUIText>().text);
 	}
 }

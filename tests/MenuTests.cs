@@ -35,11 +35,11 @@ public class LanguageTests : World
 	}
 
 	[Fact]
-	public void AnEntryIsTakenOnlyWhenALineFollowsIt()
+	public void TheLastEntryIsTakenWithNoLineAfterIt()
 	{
 		TextManager.LoadLanguage("de");
 		Assert.Equal("Musik", TextManager.GetText("Music"));
-		Assert.Equal("", TextManager.GetText("Last"));
+		Assert.Equal("Zuletzt", TextManager.GetText("Last"));
 	}
 
 	[Fact]

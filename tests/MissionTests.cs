@@ -89,7 +89,10 @@ public class ObjectiveTests : World
 		}, null, new[] { Battle.Objective(ObjectivesManager.ObjectiveType.EliminateAllEnemies), optional, inTime }));
 		PlayerPrefs.SetInt("Difficulty", 3);
 		PlayerPrefs.SetInt("savedData", 1);
+		// The optional objective was met before, on difficulty 2.
+		PlayerPrefs.SetInt("Obj1_mission_02_Alitus", 2);
 		b.Start();
+		Assert.Equal(1f, b.Objectives.Briefing.transform.Find("Obj1").GetComponent<Renderer>().material.GetFloat("_BlendFactor"));
 		b.Tap(tank.transform.position);
 		b.Tap(enemy.transform.position);
 		b.Settle();
@@ -108,7 +111,8 @@ public class ObjectiveTests : World
 		Assert.Equal("Prestige points : 69", victory.Find("Statistics3/PrestigeText").GetComponent<TextMesh>().text);
 		Assert.Equal(69, PlayerPrefs.GetInt("mission_02_Alitus_PrestigePoints"));
 		Assert.Equal(1, PlayerPrefs.GetInt("mission_02_Alitus"));
-		Assert.Equal((3, 0, 3), (PlayerPrefs.GetInt("Obj0_mission_02_Alitus"), PlayerPrefs.GetInt("Obj1_mission_02_Alitus"), PlayerPrefs.GetInt("Obj2_mission_02_Alitus")));
+		Assert.Equal(1f, victory.Find("Obj1").GetComponent<Renderer>().material.GetFloat("_BlendFactor"));
+		Assert.Equal((3, 3, 3), (PlayerPrefs.GetInt("Obj0_mission_02_Alitus"), PlayerPrefs.GetInt("Obj1_mission_02_Alitus"), PlayerPrefs.GetInt("Obj2_mission_02_Alitus")));
 		Assert.Equal(0, PlayerPrefs.GetInt("savedData"));
 	}
 }
@@ -153,6 +157,12 @@ public class InGameMenuTests : World
 		b.Settle();
 		Assert.True(tank.IsIdle);
 		Assert.NotEqual(walking, tank.transform.position);
+
+		// Pausing and going on by the same button, eight times over, wins nothing.
+		for (int i = 0; i < 16; i++) Click("");
+		Host.RunSeconds(3);
+		Assert.False(b.Objectives.victoryText.activeSelf);
+		Assert.Equal(0, PlayerPrefs.GetInt("mission_02_Alitus"));
 	}
 
 	[Fact]
@@ -179,8 +189,10 @@ public class InGameMenuTests : World
 		Assert.NotSame(before, b);
 		Assert.True(before.Map == null);
 		b.Start();
+		Host.Click(GameObject.Find("CameraGUI/IGMButton").GetComponent<tk2dUIItem>());
 		Host.Click(GameObject.Find("CameraGUI/IGMButton/igmButtons/MainMenu").GetComponent<tk2dUIItem>());
 		Host.RunFrame();
 		Assert.Equal("Level_Select_Android", Application.loadedLevelName);
+		Assert.Equal(1f, Time.timeScale);
 	}
 }

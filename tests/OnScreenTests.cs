@@ -25,6 +25,7 @@ public class OnScreenTests : World
 		Vector3 spot = new Vector3(0.5f, -0.2f, -1);
 		ScrollTextManager.Instance.ShowText(spot, "Flanked");
 		ScrollTextManager.Instance.ShowText(spot, "Supressed");
+		ScrollTextManager.Instance.ShowText(spot, "Routed");
 		ScrollTextManager.Instance.ShowText(spot + Vector3.right, "Miss");
 		ScrollingCombatState first = Object.FindObjectsOfType<ScrollingCombatState>().Single();
 		Host.RunFrame();
@@ -33,9 +34,13 @@ public class OnScreenTests : World
 		Host.RunSeconds(0.6f);
 		ScrollingCombatState second = Object.FindObjectsOfType<ScrollingCombatState>().Single();
 		Assert.NotSame(first, second);
+		Assert.Equal(spot.z - 3, second.transform.position.z);
 		Host.RunFrame();
 		Assert.Equal("suppressed", second.GetComponent<tk2dSprite>().CurrentSprite.name);
 		Assert.Null(Object.FindObjectOfType<ScrollerTest>());
+		Host.RunSeconds(0.6f);
+		ScrollingCombatState third = Object.FindObjectsOfType<ScrollingCombatState>().Single();
+		Assert.Equal("Routed", third.message);
 		Host.RunSeconds(0.6f);
 		Assert.Empty(ScrollTextManager.texts);
 
@@ -93,6 +98,15 @@ public class OnScreenTests : World
 			tip.Find("3 HP/Number").GetComponent<TextMesh>().text, tip.Find("4 Range/Number").GetComponent<TextMesh>().text));
 		Assert.True(tip.Find("0 vsArmor/square1").gameObject.activeSelf);
 		Assert.False(tip.Find("0 vsArmor/square2").gameObject.activeSelf);
+		// The HP squares follow the 150 HP: one for each 50, rounded up.
+		Assert.True(tip.Find("3 HP/square3").gameObject.activeSelf);
+		Assert.False(tip.Find("3 HP/square4").gameObject.activeSelf);
+		// A refresh on selection puts its lines in place of the first ones.
+		ObjectHandler tankTip = tank.GetComponent<ObjectHandler>();
+		tankTip.Selected = true;
+		tankTip.UpdateInfo();
+		Host.RunFrame();
+		Assert.Single(tip.Cast<Transform>(), line => line.name == "Extra");
 		Hold(b, tank.transform.position, 0.5f);
 		Assert.False(tip.gameObject.activeSelf);
 		Hold(b, tank.transform.position, 0.3f);

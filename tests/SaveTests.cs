@@ -44,11 +44,10 @@ public class SaveResumeTests : World
 		Host.RunFrame();
 		Assert.Equal("Level_Select_Android", Application.loadedLevelName);
 		Assert.Equal(1, PlayerPrefs.GetInt("savedData"));
+		Assert.Equal(1f, Time.timeScale);
 		Assert.Contains("<levelName>mission_02_Alitus</levelName>", File.ReadAllText(Path.Combine(Folder, GameSateData.fileName)));
 
 		Scenes.Button(new GameObject("LevelSelect").transform, "Resume", GameSateData.Instance.gameObject, "ResumeGame");
-		// The level select runs the game at time scale 1 again.
-		Time.timeScale = 1;
 		Host.Click(GameObject.Find("LevelSelect/Resume").GetComponent<tk2dUIItem>());
 		Assert.Equal(1, PlayerPrefs.GetInt("LoadedLevel"));
 		Host.RunFrame();

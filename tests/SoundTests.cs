@@ -30,6 +30,7 @@ public class SoundTests : World
 		SoundManager.Instance.PlayEffect(SoundManager.SoundType.Smoke);
 		SoundManager.Instance.PlaySound("die_explosion");
 		SoundManager.Instance.PlaySound("no_such_clip");
+		SoundManager.Instance.PlayEffect(SoundManager.SoundType.Die);
 		GameObject unit = new GameObject("Tank");
 		SoundManager.Instance.PlaySoundContinously("engine", unit);
 		Assert.Single(Playing("smoke"));

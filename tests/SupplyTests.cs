@@ -164,15 +164,15 @@ public class SupplyTests : World
 		depot.reinforcementsCosts = new[] { 20, 30, 40 };
 		b.Start();
 		depot.Clicked(0);
-		depot.Deploy(tank);
+		Assert.True(depot.Deploy(tank));
 		depot.Clicked(1);
-		depot.Deploy(tank);
+		Assert.True(depot.Deploy(tank));
 		depot.Clicked(2);
-		depot.Deploy(tank);
+		Assert.True(depot.Deploy(tank));
 		Assert.Equal((7, 6, 11f), (tank.ammo, tank.fuel, tank.unitSize));
 		Assert.Equal(400f - 90, b.Human.cash);
 		b.Human.cash = 10;
-		depot.Deploy(tank);
+		Assert.False(depot.Deploy(tank));
 		Assert.Equal(11f, tank.unitSize);
 		Assert.Equal(10f, b.Human.cash);
 	}

@@ -194,10 +194,12 @@ public class AIController : MonoBehaviour
             {
 
                 safeBreak++;
-                if(safeBreak > gameObject.GetComponent<WarUnit>().movementLeft)
+                // The same cut as above: at most movementLeft steps.
+                if(safeBreak >= gameObject.GetComponent<WarUnit>().movementLeft)
                 {
                     moveTo.x = currentX;
                     moveTo.y = currentY;
+                    return;
                 }
 
                 mDistAux = HexMap.Instance.ManhattanDistance(xT, yT, currentX, currentY);
@@ -286,6 +288,9 @@ public class AIController : MonoBehaviour
     /// </summary>
     public bool CheckEnemiesAfterMove()
     {
+        // DetectEnemies2 keeps an earlier target when it finds none, and this rescan acts only
+        // on what it finds.
+        target = null;
         DetectEnemies2(gameObject.GetComponent<WarUnit>().row,
         gameObject.GetComponent<WarUnit>().column, true);
 

@@ -8,7 +8,6 @@ public class HUDFPS : MonoBehaviour
 	
 	void Start()
 	{
-		Destroy(this.gameObject);
 		StartCoroutine(FPS());
 	}
 	

@@ -1049,55 +1049,63 @@ public class HexMap : MonoBehaviour {
 			validState = Instance.IsValidHighlightHex(xAI -1, yAI);
 			// 0, 2, 3, 7 and 8 are the unusable, friendly and enemy codes from
 			// IsValidHighlightHex. Only an empty, passable neighbour raises minDist for the checks
-			// that follow.
+			// that follow and becomes the direction.
 			if(validState != 0 && validState != 2 && validState != 3 && validState != 7 && validState != 8) {
 				minDist = newDist;
+				direction = new Vector2(-1, 0);
 			}
-			direction = new Vector2(-1, 0);}
+		}
 		if((newDist = ManhattanDistance(xAI + 1, yAI, xT, yT)) > minDist) {
 			validState = Instance.IsValidHighlightHex(xAI + 1, yAI);
 			if(validState != 0 && validState != 2 && validState != 3 && validState != 7 && validState != 8) {
 				minDist = newDist;
+				direction = new Vector2(+1, 0);
 			}
-			direction = new Vector2(+1, 0);}
+		}
 		if((newDist = ManhattanDistance(xAI, yAI - 1, xT, yT)) > minDist) {
 			validState = Instance.IsValidHighlightHex(xAI, yAI - 1);
 			if(validState != 0 && validState != 2 && validState != 3 && validState != 7 && validState != 8) {
 				minDist = newDist;
+				direction = new Vector2(0, -1);
 			}
-			direction = new Vector2(0, -1);}
+		}
 		if((newDist = ManhattanDistance(xAI, yAI + 1, xT, yT)) > minDist) {
 			validState = Instance.IsValidHighlightHex(xAI, yAI + 1);
 			if(validState != 0 && validState != 2 && validState != 3 && validState != 7 && validState != 8) {
 				minDist = newDist;
+				direction = new Vector2(0, +1);
 			}
-			direction = new Vector2(0, +1);}
+		}
 		if(xAI % 2 == 1) {
 			if((newDist = ManhattanDistance(xAI - 1, yAI + 1, xT, yT)) > minDist) {
 				validState = Instance.IsValidHighlightHex(xAI - 1, yAI + 1);
 				if(validState != 0 && validState != 2 && validState != 3 && validState != 7 && validState != 8) {
 					minDist = newDist;
+					direction = new Vector2(-1, +1);
 				}
-				direction = new Vector2(-1, +1);}
+			}
 			if((newDist = ManhattanDistance(xAI + 1, yAI + 1, xT, yT)) > minDist)  {
 				validState = Instance.IsValidHighlightHex(xAI + 1, yAI + 1);
 				if(validState != 0 && validState != 2 && validState != 3 && validState != 7 && validState != 8) {
 					minDist = newDist;
+					direction = new Vector2(+1, +1);
 				}
-				direction = new Vector2(+1, +1);}
+			}
 		} else if(xAI % 2 == 0) {
 			if((newDist = ManhattanDistance(xAI - 1, yAI - 1, xT, yT)) > minDist)  {
 				validState = Instance.IsValidHighlightHex(xAI - 1, yAI - 1);
 				if(validState != 0 && validState != 2 && validState != 3 && validState != 7 && validState != 8) {
 					minDist = newDist;
+					direction = new Vector2(-1, -1);
 				}
-				direction = new Vector2(-1, -1);}
+			}
 			if((newDist = ManhattanDistance(xAI + 1, yAI - 1, xT, yT)) > minDist)  {
 				validState = Instance.IsValidHighlightHex(xAI + 1, yAI - 1);
 				if(validState != 0 && validState != 2 && validState != 3 && validState != 7 && validState != 8) {
 					minDist = newDist;
+					direction = new Vector2(+1, -1);
 				}
-				direction = new Vector2(+1, -1);}
+			}
 		}
 
 		return direction;

@@ -13,8 +13,6 @@ public class InGameMenu : MonoBehaviour
 	private GameObject endTurnButton;
 	private GameObject cameraGUI;
 
-	private int stepsToWinning;
-
 
 	// Use this for initialization
 	void Start () {
@@ -34,8 +32,6 @@ public class InGameMenu : MonoBehaviour
 		// position set above.
 		transform.parent = cameraGUI.transform;
 		transform.localPosition = new Vector3(110f, 0.94f, 20f);
-
-		stepsToWinning = 0;
 	}
 	
 	public void Reposition()
@@ -65,13 +61,6 @@ public class InGameMenu : MonoBehaviour
     // Button actions
     public void Pause(string arg)
 	{
-        // The win coroutine starts on exactly the sixteenth call. The counter is never reset here,
-        // so it fires only once.
-        stepsToWinning += 1;
-        if(stepsToWinning == 16)
-        {
-            StartCoroutine(ObjectivesManager.Instance.Win());
-        }
 		// Flips between 1 and 0, which holds only while timeScale is never set to any other value.
 		Time.timeScale = 1.0f - Time.timeScale;
 		InputManager.Instance.EnabledInput = (Time.timeScale == 1.0f);
@@ -106,6 +95,8 @@ public class InGameMenu : MonoBehaviour
             go.name = "LoadingScreen";
         }
         Application.LoadLevel(UnityEngine.PlayerPrefs.GetString("Level_Select"));
+        // As in Restart: the menu is left from the paused state, and timeScale survives the load.
+        Time.timeScale = 1.0f;
     }
 
     public void SaveExit(string arg)
@@ -119,6 +110,8 @@ public class InGameMenu : MonoBehaviour
             go.name = "LoadingScreen";
         }
         Application.LoadLevel(UnityEngine.PlayerPrefs.GetString("Level_Select"));
+        // As in Restart: the menu is left from the paused state, and timeScale survives the load.
+        Time.timeScale = 1.0f;
     }
 
 	public void Surrender(string arg) 

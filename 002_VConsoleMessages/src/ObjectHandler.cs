@@ -87,7 +87,7 @@ public class ObjectHandler : MonoBehaviour {
                 vsArtilery.Find("square" + i).gameObject.SetActive((i <= value || i == 0));
             }
 
-            value = Mathf.CeilToInt(thisUnit.DamageTank(1) / 50f);
+            value = Mathf.CeilToInt(thisUnit.Health / 50f);
             for (int i = 0; i < 11; i++) {
                 hp.Find("square" + i).gameObject.SetActive((i <= value || i == 0));
             }
@@ -96,6 +96,10 @@ public class ObjectHandler : MonoBehaviour {
             for (int i = 0; i < 11; i++) {
                 dRange.Find("square" + i).gameObject.SetActive(i < thisUnit.DamageRangeTank || i == 0);
             }
+
+            // A refresh replaces the lines an earlier call added.
+            foreach (Transform line in tooltip.transform)
+                if (line.name == "Extra" || line.name == "Details1" || line.name == "Details2") Destroy(line.gameObject);
 
             extra = Transform.Instantiate(tooltip.transform.Find("Title"));
             extra.parent = tooltip.transform;

@@ -265,9 +265,9 @@ public class ObjectivesManager : MonoBehaviour
 			
 			GameObject ob = Briefing.transform.Find("Obj"+i).gameObject;
 			
-			// A saved flag of exactly 1 or an objective achieved this session shows as full
+			// A saved difficulty (1 to 3) or an objective achieved this session shows as full
 			// opacity.
-			if(PlayerPrefs.GetInt("Obj"+i+"_"+Application.loadedLevelName)==1 || objectives[i].IsDone)
+			if(PlayerPrefs.GetInt("Obj"+i+"_"+Application.loadedLevelName)>=1 || objectives[i].IsDone)
 			{
 				ob.GetComponent<Renderer>().material.SetFloat("_BlendFactor", 1);
 			}
@@ -278,7 +278,7 @@ public class ObjectivesManager : MonoBehaviour
 			
 			ob.GetComponent<TextMesh>().color = Color.black;
 			
-			if(PlayerPrefs.GetInt("Obj"+i+"_"+Application.loadedLevelName)==1 || objectives[i].IsDone)
+			if(PlayerPrefs.GetInt("Obj"+i+"_"+Application.loadedLevelName)>=1 || objectives[i].IsDone)
 			{
 				Briefing.transform.Find("Obj"+i).Find("completed").localPosition = new Vector3(0.110793f, -0.01f, -0.2f);
 			}
@@ -527,7 +527,7 @@ public class ObjectivesManager : MonoBehaviour
 		for(int tmpI = 0; tmpI < objectives.Length; tmpI++)
 		{
 			GameObject ob = victoryText.transform.Find("Obj"+tmpI).gameObject;
-			if(objectives[tmpI].IsDone || PlayerPrefs.GetInt("Obj"+tmpI+"_"+Application.loadedLevelName)==1)
+			if(objectives[tmpI].IsDone || PlayerPrefs.GetInt("Obj"+tmpI+"_"+Application.loadedLevelName)>=1)
 			{
 				// The stored value is the highest difficulty the objective was completed on. It is
 				// raised, never lowered.
@@ -546,7 +546,7 @@ public class ObjectivesManager : MonoBehaviour
 			ob = ob.transform.Find("New Text").gameObject;
 			
 			
-			if(objectives[tmpI].IsDone || PlayerPrefs.GetInt("Obj"+tmpI+"_"+Application.loadedLevelName)==1)
+			if(objectives[tmpI].IsDone || PlayerPrefs.GetInt("Obj"+tmpI+"_"+Application.loadedLevelName)>=1)
 			{
 				victoryText.transform.Find("Obj"+tmpI).Find("completed").localPosition = new Vector3(0.110793f, -0.01f, -0.2f);
 			}
@@ -700,7 +700,7 @@ public class ObjectivesManager : MonoBehaviour
 		{
 			
 			GameObject ob = Briefing.transform.Find("Obj"+i).gameObject;
-			if(PlayerPrefs.GetInt("Obj"+i+"_"+Application.loadedLevelName)==1 || objectives[i].IsDone)
+			if(PlayerPrefs.GetInt("Obj"+i+"_"+Application.loadedLevelName)>=1 || objectives[i].IsDone)
 			{
 				ob.GetComponent<Renderer>().material.SetFloat("_BlendFactor", 1);
 			}
@@ -711,7 +711,7 @@ public class ObjectivesManager : MonoBehaviour
 			
 			ob.GetComponent<TextMesh>().color = Color.black;
 			
-			if(PlayerPrefs.GetInt("Obj"+i+"_"+Application.loadedLevelName)==1 || objectives[i].IsDone){
+			if(PlayerPrefs.GetInt("Obj"+i+"_"+Application.loadedLevelName)>=1 || objectives[i].IsDone){
 				Briefing.transform.Find("Obj"+i).Find("completed").localPosition = new Vector3(0.110793f, -0.01f, -0.2f);
 			}
 			

@@ -307,7 +307,8 @@ public class ScrollTextManager : MonoBehaviour {
 
     /// <summary>
     /// Frees a slot and shows at most one waiting text for it. The break is required because the
-    /// list is changed inside the foreach.
+    /// list is changed inside the foreach. A waiting text holds the slot key, so ShowText gets it
+    /// back without the offset it adds again.
     /// </summary>
     public void Remove(Vector3 st1)
     {
@@ -316,7 +317,7 @@ public class ScrollTextManager : MonoBehaviour {
         {
             if (s.pos == st1)
             {
-                ShowText(s.pos, s.mess);
+                ShowText(s.pos - new Vector3(0, 0.1f, -3), s.mess);
                 waitingQueue.Remove(s);
                 break;
             }

@@ -119,9 +119,9 @@ public class SoundManager : MonoBehaviour {
             }
             
             newSource.Play();
-            // destroying the object 
+            // destroying the object; Die and Background have no effect clip, so theirs goes at once
             
-            Destroy(newSource.gameObject, newSource.clip.length);
+            Destroy(newSource.gameObject, newSource.clip != null ? newSource.clip.length : 0);
       
     }
 

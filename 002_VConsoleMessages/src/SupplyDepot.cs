@@ -108,6 +108,7 @@ public class SupplyDepot : MonoBehaviour {
 				if (selectedItem == 2) {
 					wu.unitSize++;
 				}
+				return true;
 
 			} else {
 				return false;

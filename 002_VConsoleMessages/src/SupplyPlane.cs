@@ -65,8 +65,8 @@ public class SupplyPlane : MonoBehaviour
 				// index-1 is the waypoint just reached. The drop lands there, 3 units nearer the
 				// camera on z.
 				para.GetComponent<SupplyParatrooper>().destination = HexMap.Instance.GetMapPos((int)destination[index-1].x,(int)destination[index-1].y)+new Vector3(0,0,-3);
-				para.GetComponent<SupplyParatrooper>().destX = (int)destination[0].x;
-				para.GetComponent<SupplyParatrooper>().destY = (int)destination[0].y;
+				para.GetComponent<SupplyParatrooper>().destX = (int)destination[index-1].x;
+				para.GetComponent<SupplyParatrooper>().destY = (int)destination[index-1].y;
 			}
 			else
 			{

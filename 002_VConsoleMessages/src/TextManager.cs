@@ -87,6 +87,11 @@ public class TextManager : MonoBehaviour
 				key = null;
 			}
 		}
+		// The last pair, when no line follows it.
+		if (key != null && value != null)
+		{
+			textTable.Add(key, value);
+		}
 		tr.Close();
 
 		// The choice is saved only after a successful load.

@@ -54,7 +54,7 @@ public class UnitPromotionMessage {
 			type1.SetActive(true);
 			type2.SetActive(false);
 			// A slot is only rewritten for a positive bonus; otherwise it keeps the sprite and
-			// text from an earlier call.
+			// text from an earlier call. Attack takes the second slot when defense holds the first.
 			if(increasedAccurac>0){
 				stat2.spriteId = stat2.GetSpriteIdByName("accuracy");
 				stat2.transform.Find("detail").GetComponent<TextMesh>().text = increasedAccurac.ToString()+"%";
@@ -66,8 +66,9 @@ public class UnitPromotionMessage {
 			}
 				
 			if(increasedAttac>0){
-				stat1.spriteId = stat1.GetSpriteIdByName("ico_cannon");
-				stat1.transform.Find("detail").GetComponent<TextMesh>().text = increasedAttac.ToString() + "%";
+				tk2dSprite stat = increasedDefens>0 ? stat2 : stat1;
+				stat.spriteId = stat.GetSpriteIdByName("ico_cannon");
+				stat.transform.Find("detail").GetComponent<TextMesh>().text = increasedAttac.ToString() + "%";
 			}
 		}
 		else {

@@ -250,8 +250,8 @@ public class VConsole : MonoBehaviour {
 							continue;
 						}
 
-						// AddMethod returns null for rejected signatures or duplicates, yet the
-						// category calls below still receive the result.
+						// AddMethod returns null for rejected signatures or duplicates, which
+						// AddCommandToCategory leaves out.
 						VConsoleCommand command = AddMethod(m, a2, t);
 
 						foreach(ConsoleCategoryAttribute attr in typeCategoryAttributes) {
@@ -446,6 +446,9 @@ public class VConsole : MonoBehaviour {
 	/// the same category appears only once.
 	/// </summary>
 	void AddCommandToCategory(string category, VConsoleCommand c) {
+		if(c == null) {
+			return;
+		}
 		List<VConsoleCommand> commands = null;
 		if(!consoleCategories.ContainsKey(category)) {
 			commands = new List<VConsoleCommand>();
@@ -760,9 +763,10 @@ public class VConsole : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Splits one command into tokens on spaces outside quotes. An unescaped backslash is removed
-	/// and makes the next character literal. Unescaped quotes toggle quoting and are removed. For
-	/// example, say "hi there" \"x gives say, hi there and "x.
+	/// Splits one command into tokens on spaces outside quotes; a run of spaces makes no empty
+	/// token. An unescaped backslash is removed and makes the next character literal. Unescaped
+	/// quotes toggle quoting and are removed. For example, say "hi there" \"x gives say, hi there
+	/// and "x.
 	/// </summary>
 	IEnumerable<string> SplitInputs(string command) {
 
@@ -788,7 +792,9 @@ public class VConsole : MonoBehaviour {
 					}
 
 					if(c == ' ' && !insideQuotes) {
-						yield return builder.ToString();
+						if(builder.Length > 0) {
+							yield return builder.ToString();
+						}
 						builder = new System.Text.StringBuilder();
 						continue;
 					}

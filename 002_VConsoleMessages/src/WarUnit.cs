@@ -354,7 +354,7 @@ public class WarUnit : MonoBehaviour
 
         // The life bar height is the fractional part of the size times 13, and full at whole
         // numbers: 7.4 gives 5.2 and 7.0 gives 13.
-        float lifeAnimationBar = 13f * (((int)unitSizeAuxAnimation == Mathf.FloorToInt(unitSizeAuxAnimation)) ? 1f : (unitSizeAuxAnimation - Mathf.FloorToInt(unitSizeAuxAnimation)));
+        float lifeAnimationBar = 13f * ((unitSizeAuxAnimation == Mathf.FloorToInt(unitSizeAuxAnimation)) ? 1f : (unitSizeAuxAnimation - Mathf.FloorToInt(unitSizeAuxAnimation)));
 
         life_bar.dimensions = new Vector2(life_bar.dimensions.x, lifeAnimationBar);
 
@@ -1185,7 +1185,7 @@ public class WarUnit : MonoBehaviour
 			else if (now.length > 0)
             {
 				int LOS = 0;
-                if (tileType == 2 && !isDoneAttackingThisTurn && length <= DamageRangeInfantry && ammo > 0)
+                if (tileType == 2 && !isDoneAttackingThisTurn && now.length <= DamageRangeInfantry && ammo > 0)
                 {
                     // A LOS of 0 blocks the shot except for artillery. A LOS of 1 is drawn as an
                     // indirect target (highlight 11) and passed to ShowAttackable, where the
@@ -1196,7 +1196,7 @@ public class WarUnit : MonoBehaviour
                         theMap.ShowAttackable(select, now.x, now.y, now.length, LOS == 1 && !isMobileArtilery);
                     }
                 }
-                if (tileType == 7 && !isDoneAttackingThisTurn && length <= DamageRangeTank && ammo > 0)
+                if (tileType == 7 && !isDoneAttackingThisTurn && now.length <= DamageRangeTank && ammo > 0)
                 {
                     if ((LOS = HexMap.Instance.GetLOS(row, column, now.x, now.y, isSPG)) > 0 || unitType == UnitType.Artilery || isMobileArtilery)
                     { //no shots across arty lines
@@ -1205,7 +1205,7 @@ public class WarUnit : MonoBehaviour
                         theMap.ShowAttackable(select, now.x, now.y, now.length, LOS == 1 && !isMobileArtilery);
                     }
                 }
-                if (tileType == 8 && !isDoneAttackingThisTurn && length <= DamageRangeArtilery && ammo > 0)
+                if (tileType == 8 && !isDoneAttackingThisTurn && now.length <= DamageRangeArtilery && ammo > 0)
                 {
                     if ((LOS = HexMap.Instance.GetLOS(row, column, now.x, now.y, isSPG)) > 0 || unitType == UnitType.Artilery || isMobileArtilery)
                     {
@@ -1681,7 +1681,7 @@ public class WarUnit : MonoBehaviour
 		while (aux != desiredSprite)
 		{
 			aux += di;
-			if (aux >= 35)
+			if (aux > 35)
 				aux = 24;
 			else
 				if (aux < 24)
@@ -1932,6 +1932,10 @@ public class WarUnit : MonoBehaviour
 
             ReHighLighting(false);
 
+            // The turn reads the shown facing frame, which the camouflage frame is not; a unit
+            // firing from cover turns from frame 2, as one firing on its watched hex does.
+            if (isCamouflaged)
+                sprite.spriteId = sprite.GetSpriteIdByName("2");
             yield return StartCoroutine(RotateTowardsTarget(target));
             // A camouflaged unit's first shot uses the range-1 damage entry whatever the real
             // distance, and the shot drops the camouflage.
@@ -1980,6 +1984,9 @@ public class WarUnit : MonoBehaviour
 
 			if (aux1 < aux2 || (PlayerPrefs.GetInt("missedHit" + nationType.ToString()) == 1 && nationType == Nation.German))
 			{
+				// A German shot after a miss hits whatever the roll, so FiringAnimation and the XP
+				// step must see a hit too.
+				aux1 = -1f;
 				if (nationType == Nation.German)
 					PlayerPrefs.SetInt("missedHit" + nationType.ToString(), 0);
 				// The integer overload returns 0–99. The check below passes only for 0, 20, 40, 60
@@ -2225,7 +2232,7 @@ public class WarUnit : MonoBehaviour
 				// deflect roll is skipped and the flag is cleared, so a deflection is not followed
 				// directly by another. An attacker's miss or critical also sets the target
 				// nation's flag.
-				if (deflectAgainstTank > 0f && Target.unitType == UnitType.Tank)
+				if (deflectAgainstTank > 0f && Target != null && Target.unitType == UnitType.Tank)
 				{
 					int rand = UnityEngine.Random.Range (0, 100);
 					// Random.Range(0, 100) gives 0–99, so deflectAgainstTank reads as a percent:
@@ -2246,7 +2253,7 @@ public class WarUnit : MonoBehaviour
 						return 0f;
 					}
 				}
-				else if (deflectAgainstInfantry > 0f && Target.unitType == UnitType.Infantry)
+				else if (deflectAgainstInfantry > 0f && Target != null && Target.unitType == UnitType.Infantry)
 				{
 					int rand = UnityEngine.Random.Range (0, 100);
 					if (rand < deflectAgainstInfantry) {
