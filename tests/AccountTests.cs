@@ -175,6 +175,9 @@ public class AccountTests : World
 		LogIn(form.LoginArea, name, "secret");
 		RunUntil(() => Shows("Update account details..."));
 		Assert.Equal(new[] { "me@example.org", "Erwin Johannes" }, form.Info.Select(i => i._value));
+
+		Click("Cancel...");
+		Assert.True(Shows("Login to your account..."));
 	}
 
 	[Fact]

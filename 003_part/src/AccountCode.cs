@@ -57,6 +57,8 @@ public class AccountCode : MonoBehaviour
         yield return w;
         if (w.error != null)
         {
+            w.Dispose();
+            errorCode = 4;
             _mode = eWindowMode.Login;
             yield break;
         }
@@ -205,6 +207,7 @@ public class AccountCode : MonoBehaviour
 
         if (_web.error != null)
         {
+            _web.Dispose();
             errorCode = 4;
             _mode = eWindowMode.Create;
         }

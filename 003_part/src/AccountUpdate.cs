@@ -60,6 +60,7 @@ public class AccountUpdate : MonoBehaviour
 
         if (_web.error != null)
         {
+            _web.Dispose();
             errorCode = 5;
             _mode = eWindowMode.Details;
             yield break;
@@ -68,6 +69,12 @@ public class AccountUpdate : MonoBehaviour
         formText = _web.text;
         _web.Dispose();
         Debug.Log(formText);
+        errorCode = int.Parse(formText);
+        if (errorCode != 0)
+        {
+            _mode = eWindowMode.Details;
+            yield break;
+        }
 
         Destroy(gameObject);
         errorCode = 0;
@@ -81,7 +88,8 @@ public class AccountUpdate : MonoBehaviour
         var split = badchars.Split(',');
         s = s.Trim();
         var at = s.IndexOf("@");
-        var lastat = s.LastIndexOf(".");
+        var lastat = s.LastIndexOf("@");
+        var dot = s.LastIndexOf(".");
 
         var rc = true;
 
@@ -93,8 +101,11 @@ public class AccountUpdate : MonoBehaviour
         // Checks we have an "@" inside the email
         if (rc) rc = at > 0;
 
+        // Checks that we have only one "@"
+        if (rc) rc = at == lastat;
+
         // Check we have a valid email domain
-        if (rc) rc = lastat > (at + 1);
+        if (rc) rc = dot > (at + 1);
 
         return rc;
     }
@@ -168,6 +179,7 @@ public class AccountUpdate : MonoBehaviour
 
         if (_web.error != null)
         {
+            _web.Dispose();
             errorCode = 5;
             _mode = eWindowMode.Login;
         }
@@ -228,7 +240,7 @@ public class AccountUpdate : MonoBehaviour
         if (GUI.Button(new Rect(widthOfLabel + 30, rect.y, widthOfLabel, 50), "Cancel..."))
         {
             errorCode = 0;
-            _mode = eWindowMode.Choice;
+            _mode = eWindowMode.Login;
         }
 
         rect.x = 15;

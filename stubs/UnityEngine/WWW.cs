@@ -1,5 +1,6 @@
 // Stand-in for Unity's WWW and WWWForm: a real HTTP request (GET, or a form POST), done in the
-// background; a coroutine that yields it resumes once the answer or the error is in.
+// background; a coroutine that yields it resumes once the answer or the error is in, as in Unity
+// no sooner than the frame after the request was made.
 using System;
 using System.Collections.Generic;
 using System.Net.Http;
@@ -18,6 +19,7 @@ namespace UnityEngine
 	{
 		static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
 		readonly Task<HttpResponseMessage> request;
+		readonly int madeInFrame = Time.frameCount;
 		string body, failure;
 		byte[] content;
 
@@ -29,7 +31,7 @@ namespace UnityEngine
 		}
 
 		public string url { get; private set; }
-		public bool isDone { get { return request.IsCompleted; } }
+		public bool isDone { get { return request.IsCompleted && Time.frameCount > madeInFrame; } }
 		public override bool keepWaiting { get { return !isDone; } }
 		public float progress { get { return isDone ? 1 : 0; } }
 
