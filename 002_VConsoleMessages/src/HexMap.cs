@@ -266,7 +266,7 @@ public class HexMap : MonoBehaviour {
 					hexagons[x,y].isAttackHighlightedForEnemies = true;
 					hexagons[x,y].oldSpriteToChangeBackTo = hexagons[x,y].sprite.spriteId;
 				}
-				else
+				else if(!forEnemyRange)
 					hexagons[x,y].isAttackHighlighted = true;
 			}
 			else {
@@ -274,7 +274,7 @@ public class HexMap : MonoBehaviour {
 					hexagons[x,y].isAttackHighlightedForEnemies = false;
 					hexagons[x,y].sprite.spriteId = hexagons[x,y].oldSpriteToChangeBackTo;
 				}
-				else
+				else if(!forEnemyRange)
 					hexagons[x,y].isAttackHighlighted = false;
 			}
 		}
@@ -597,20 +597,20 @@ public class HexMap : MonoBehaviour {
 				mypoints[k+1] = mypoints[k];
 			}
 		}
-		spline2 = new VectorLine ("Spline", new Vector3 [mypoints.Count * 3 + 1], null, width, LineType.Continuous);
+		spline2 = new VectorLine ("AttackSpline", new Vector3 [mypoints.Count * 3 + 1], null, width, LineType.Continuous);
 		spline2.material = matBorderAerial;
 		spline2.MakeSpline(mypoints.ToArray (), mypoints.Count * 3, true);
 		spline2.Draw3D();
 
 
 
-		// Runs 0.05 s after the draw. It restarts or adds the fade on the first object named
-		// "Vector Spline".
+		// Runs 0.05 s after the draw. It restarts or adds the fade on the attack border's object,
+		// "Vector AttackSpline", apart from the movement border's "Vector Spline".
 		Invoke("AddEffectOnSpline", 0.05f);
 	}
 
 	void AddEffectOnSpline(){
-		GameObject g = GameObject.Find("Vector Spline");
+		GameObject g = GameObject.Find("Vector AttackSpline");
 		if(g){
 			if(g.GetComponent<ReduceTransparency>()){
 				g.GetComponent<ReduceTransparency>().Restart();
@@ -1012,8 +1012,8 @@ public class HexMap : MonoBehaviour {
 		Vector2 coor = new Vector2(xAI, yAI);
 		// 10000 is the off-map value. ShowAttackable and ActionProcessable use the same number as
 		// their "no distance" marker.
-		if(xAI > rows || yAI > columns || xAI < 0 || yAI < 0) { return 10000; }
-		if(xT > rows || yT > columns || xT < 0 || yT < 0) { return 10000; }
+		if(xAI >= rows || yAI >= columns || xAI < 0 || yAI < 0) { return 10000; }
+		if(xT >= rows || yT >= columns || xT < 0 || yT < 0) { return 10000; }
 		int xx=0, yy=0;
 
 		// Walks one hex at a time toward the target and counts the steps. A diagonal step is taken

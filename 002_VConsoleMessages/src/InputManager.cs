@@ -156,8 +156,8 @@ public class InputManager : MonoBehaviour {
 				speedTouch1 = Input.GetTouch (1).deltaPosition.magnitude /
 					Input.GetTouch (1).deltaTime;
 				
-				// With varianceInDistances at 5, a shrink of 4 pixels or more zooms in and any
-				// other change zooms out. Both fingers must move faster than minPinchSpeed pixels
+				// With varianceInDistances at 5, a shrink of 4 pixels or more zooms in and a spread
+				// of 4 pixels or more zooms out. Both fingers must move faster than minPinchSpeed pixels
 				// per second. Example: touchDelta -32 gives ZoomIn(32/320*0.025*15) =
 				// ZoomIn(0.0375).
 				if (touchDelta + varianceInDistances <= 1 &&
@@ -165,7 +165,7 @@ public class InputManager : MonoBehaviour {
 				{
                     CameraScript.Instance.ZoomIn(-touchDelta / 320.0f * 0.025f * 15f);
 				}
-				if (touchDelta + varianceInDistances > 1 &&
+				if (touchDelta - varianceInDistances >= -1 &&
 				    speedTouch0 > minPinchSpeed && speedTouch1 > minPinchSpeed)
 				{
                     CameraScript.Instance.ZoomOut(touchDelta / 320.0f * 0.025f*15f);

@@ -157,7 +157,7 @@ public class ObjectHandler : MonoBehaviour {
                 // and y 0.765.
                 tooltip.transform.localScale = new Vector3(1.4f * CameraScript.Instance.zoomIn, 1.4f * CameraScript.Instance.zoomIn, 1.4f * CameraScript.Instance.zoomIn);
                 tooltip.transform.localPosition = new Vector3(0, (0.51f * CameraScript.Instance.zoomIn), -6);
-            } else if (CameraScript.Instance.zoomIn > 2) {
+            } else if (CameraScript.Instance.zoomIn >= 2) {
                 tooltip.transform.localScale = new Vector3(2.8f, 2.8f, 2.8f);
                 tooltip.transform.localPosition = new Vector3(0, 1.02f, -6);
             }
@@ -165,8 +165,8 @@ public class ObjectHandler : MonoBehaviour {
     }
 
     /// <summary>
-    /// Units wait 0.65 s and other objects 0.1 s. isShow is checked again after the wait, so a
-    /// Show(false) in that time keeps the tooltip hidden.
+    /// Units wait 0.65 s and other objects 0.1 s. isShow is checked again after the wait, and a
+    /// Show(false) in that time stops the wait, so the tooltip stays hidden.
     /// </summary>
     IEnumerator ActivateTooltip() {
         if (this.gameObject.GetComponent<WarUnit>() == null) {
@@ -192,8 +192,10 @@ public class ObjectHandler : MonoBehaviour {
                     extra.gameObject.SetActive(true);
                     extra.GetComponent<tk2dSprite>().spriteId = 8;
                     hexText.color = Color.green;
-                    // A defence bonus of 1.5 on an entrenched unit gives 50 + 25, shown as "+75%".
-                    hexText.text = "+" + (((HexMap.Instance.GetDefenseBonusAtHex(thisUnit.row, thisUnit.column) - 1) * 100 + (thisUnit.IsEntrenched ? 25 : 0) + (thisUnit.flanked ? -50 : 0)) + "%");
+                    // A defence bonus of 1.5 on an entrenched unit gives 50 + 25, shown as "+75%";
+                    // flanking can take the total below zero, which carries its own sign.
+                    float total = (HexMap.Instance.GetDefenseBonusAtHex(thisUnit.row, thisUnit.column) - 1) * 100 + (thisUnit.IsEntrenched ? 25 : 0) + (thisUnit.flanked ? -50 : 0);
+                    hexText.text = (total >= 0 ? "+" : "") + total + "%";
                 } else if (HexMap.Instance.GetDefenseBonusAtHex(thisUnit.row, thisUnit.column) < 1) {
                     extra.gameObject.SetActive(true);
                     extra.GetComponent<tk2dSprite>().spriteId = 9;
@@ -205,7 +207,8 @@ public class ObjectHandler : MonoBehaviour {
                     extra.gameObject.SetActive(true);
                     extra.GetComponent<tk2dSprite>().spriteId = 8;
                     hexText.color = Color.green;
-                    hexText.text = "+" + (((HexMap.Instance.GetDefenseBonusAtHex(thisUnit.row, thisUnit.column) - 1) * 100 + (thisUnit.IsEntrenched ? 25 : 0) + (thisUnit.flanked ? -50 : 0)) + "%");
+                    float total = (HexMap.Instance.GetDefenseBonusAtHex(thisUnit.row, thisUnit.column) - 1) * 100 + (thisUnit.IsEntrenched ? 25 : 0) + (thisUnit.flanked ? -50 : 0);
+                    hexText.text = (total >= 0 ? "+" : "") + total + "%";
                 } else if (thisUnit.flanked) {
                     extra.gameObject.SetActive(true);
                     extra.GetComponent<tk2dSprite>().spriteId = 9;
@@ -230,6 +233,7 @@ public class ObjectHandler : MonoBehaviour {
         if (isShow) {
             StartCoroutine(ActivateTooltip());
         } else {
+            StopAllCoroutines();
             tooltip.SetActive(false);
         }
     }

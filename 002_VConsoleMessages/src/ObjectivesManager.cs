@@ -596,10 +596,10 @@ public class ObjectivesManager : MonoBehaviour
 
 		victoryDecisive.SetActive(true);
 		// Only the default 0.04 is changed for long text. A size passed in by the caller is kept.
-		if(message.Length > 30 && charSize == 0.04f)
-			charSize = 0.035f;
 		if(message.Length > 40 && charSize == 0.04f)
 			charSize = 0.025f;
+		else if(message.Length > 30 && charSize == 0.04f)
+			charSize = 0.035f;
 		victoryDecisive.transform.Find("text").GetComponent<TextMesh>().characterSize = charSize;
 		Hashtable ht = new Hashtable();
 		ht.Add("scale", new Vector3(.1f,.1f,.1f));

@@ -31,7 +31,6 @@ public class ScrollingArrow : MonoBehaviour {
         float angle = Utils.AngleSigned(target - origin, new Vector3(0, 1, 0), new Vector3(0, 0, 1));
         transform.localRotation = Quaternion.Euler(new Vector3(0, 0, -angle));
         transform.position = target;
-        InvokeRepeating("Animate", 0.5f, speed);
     }
 
     public void SetTarget(Vector3 target1, Vector3 origin1)

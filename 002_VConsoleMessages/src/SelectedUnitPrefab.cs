@@ -3,8 +3,8 @@ public class SelectedUnitPrefab : MonoBehaviour {
     private static SelectedUnitPrefab instance;
 
     /// <summary>
-    /// Creates a bare host object on first use if no scene copy has registered yet. Start only
-    /// claims the slot when it is still empty.
+    /// Creates a bare host object on first use if no scene copy has registered yet. Awake only
+    /// claims the slot when it is still empty, and parks the marker before any selection.
     /// </summary>
     public static SelectedUnitPrefab Instance
     {
@@ -22,7 +22,7 @@ public class SelectedUnitPrefab : MonoBehaviour {
     private WarUnit target;
 
     // Use this for initialization
-    void Start() {
+    void Awake() {
         if (!instance)
             instance = this;
         // (100,100,100) is the parking spot meaning nothing is selected. Deselect uses the same

@@ -25,7 +25,7 @@ public class SoundManager : MonoBehaviour {
 
     static SoundManager instance;
     public AudioClip suppressionFire, entrench, cammouflage, molotov, atGrenade, sniper, smoke, reload, conquerCity, deflect;
-    AudioClip backgroundMusic;
+    public AudioClip backgroundMusic;
 
 
     public AudioClip[] audioCLips; 

@@ -287,7 +287,7 @@ public class SupplyDepotBar : MonoBehaviour
     [ContextMenu ("DoSweep")]
     public void DoSweep()
     {
-        InputManager.Instance.EnabledInput = true;
+        InputManager.Instance.EnabledInput = false;
         Hashtable param = new Hashtable ();
         if (supplyBarNewType)
         {
@@ -649,9 +649,10 @@ public class SupplyDepotBar : MonoBehaviour
         HumanPlayer.Instance.isSupplyAnimationPlaying = true;
         tempI = i;
         tempName = sName;
-        if (!isEnabled)
+        if (!isEnabled && !AIPlayer.Instance.Active && GetComponent<iTween>() == null)
         {
-            // When the bar is shut, the insert runs as the slide-open's completion callback.
+            // When the bar is shut and free to slide, the insert runs as the slide-open's
+            // completion callback; otherwise it runs at once.
             Toggle("AddSupplyFinishedAnim");
         }
         else

@@ -122,6 +122,7 @@ public class Tutorial : MonoBehaviour
 		this.text = this.frame.transform.Find("Text").GetComponent<TextMesh>();
 		this.text.text = string.Empty;
 		this.general = this.frame.transform.Find("General").GetComponent<tk2dSprite>();
+		this.supplyBar = SupplyDepotBar.Instance.gameObject;
 		// Puts the frame half a frame height (60 px) below the top of the screen, measured through
 		// the parent camera.
 		this.frame.transform.position = new Vector3(this.frame.transform.position.x, base.transform.parent.GetComponent<Camera>().ScreenToWorldPoint(new Vector3(0f, (float)Screen.height - this.frameHeight / 2f, 0f)).y, 20f);

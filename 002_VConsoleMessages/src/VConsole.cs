@@ -725,7 +725,8 @@ public class VConsole : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Splits on ';' outside double quotes. "//" comments out the rest of the line. Newlines are
+	/// Splits on ';' outside double quotes; an escaped quote is no quote. "//" outside quotes
+	/// comments out the rest of the line. Newlines are
 	/// dropped, so a line break alone does not end a command. Quotes are kept for SplitInputs. The
 	/// last segment is always returned, even when empty, and ParseRoutine skips empty ones.
 	/// </summary>
@@ -737,7 +738,7 @@ public class VConsole : MonoBehaviour {
 		for(int i=0;i<inputText.Length;i++) {
 			char c = inputText[i];
 			if(!commented) {
-				if( c == '\"') {
+				if( c == '\"' && !IsEscaped(inputText, i)) {
 					insideQuotes = !insideQuotes;
 				}
 
@@ -745,7 +746,7 @@ public class VConsole : MonoBehaviour {
 					yield return builder.ToString();
 					builder = new System.Text.StringBuilder();
 				}
-				else if (i != (inputText.Length-1) && c == '/' && inputText[i+1] == '/') {
+				else if (!insideQuotes && i != (inputText.Length-1) && c == '/' && inputText[i+1] == '/') {
 					commented = true;
 				}
 				else if(c != '\n') {
@@ -799,7 +800,7 @@ public class VConsole : MonoBehaviour {
 						continue;
 					}
 				}
-				if (i != (command.Length-1) && c == '/' && command[i+1] == '/') {
+				if (!insideQuotes && i != (command.Length-1) && c == '/' && command[i+1] == '/') {
 					commented = true;
 				}
 				else if(c != '\n') {

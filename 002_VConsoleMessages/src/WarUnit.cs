@@ -365,7 +365,7 @@ public class WarUnit : MonoBehaviour
 			unitSizeText1.color = Color.red;
 			unitSizeText2.color = Color.red;
 		}
-        else if ((int)HexMap.Instance.GetDefenseBonusAtHex(row, column) == 1)
+        else if (HexMap.Instance.GetDefenseBonusAtHex(row, column) == 1)
         {
             unitSizeText1.color = Color.white;
             unitSizeText2.color = Color.white;
@@ -451,7 +451,7 @@ public class WarUnit : MonoBehaviour
 					}
 					else if (angle < 1980/12)
 					{
-						sprite.spriteId = sprite.GetSpriteIdByName(((15 + offsetMovementSprite) % 12 + 12).ToString());
+						sprite.spriteId = sprite.GetSpriteIdByName(((16 + offsetMovementSprite) % 12 + 12).ToString());
 					}
 					else if (angle < 2340/12)
 					{
@@ -1712,7 +1712,7 @@ public class WarUnit : MonoBehaviour
             else if (AttackModifiers.isIncendiaryAttack)
                 SoundManager.Instance.PlayEffect(SoundManager.SoundType.Molotov);
             else
-                if (shootingSound != null)
+                if (!string.IsNullOrEmpty(shootingSound))
                     SoundManager.Instance.PlaySound(shootingSound); else
                 {
                     if (unitType == UnitType.Infantry)
@@ -2348,18 +2348,12 @@ public class WarUnit : MonoBehaviour
 			if (combatState.IsEnabled (CombatStates.Supressed)) {
 				Console.Instance.AddEvent (printableName + " is now suppressed and won't retaliate this turn.");
 			}
-			if (combatState.IsEnabled (CombatStates.CombatFatigue)) {
-				Console.Instance.AddEvent (printableName + " is now fatigued and won't retaliate this turn.");
-			}
 		} else {
 			if (combatState.IsEnabled (CombatStates.CombatFatigue)) {
 				Console.Instance.AddEvent ("<color=#960000ff>" + printableName + " is now fatigued and won't retaliate this turn.</color>");
 			}
 			if (combatState.IsEnabled (CombatStates.Supressed)) {
 				Console.Instance.AddEvent ("<color=#960000ff>" + printableName + " is now suppressed and won't retaliate this turn.</color>");
-			}
-			if (combatState.IsEnabled (CombatStates.CombatFatigue)) {
-				Console.Instance.AddEvent ("<color=#960000ff>" + printableName + " is now fatigued and won't retaliate this turn.</color>");
 			}
 
 		}
@@ -3317,7 +3311,7 @@ public class WarUnit : MonoBehaviour
 			if (Level == 3 && nationType == Nation.German)
 				mult = 1.15f;
             if (name == "PanzerShreck")
-                multiplier += 0.15f * Level;
+                mult += 0.15f * Level;
             if (combatState.IsEnabled(CombatStates.SmokeScreen))
                 mult /= 10f;
             // A multiplier of 0 is treated as 1, not as no damage.
@@ -3336,7 +3330,7 @@ public class WarUnit : MonoBehaviour
 			if (Level == 3 && nationType == Nation.German)
 				mult = 1.15f;
             if (name == "PanzerShreck")
-                multiplier += 0.15f * Level;
+                mult += 0.15f * Level;
             if (combatState.IsEnabled(CombatStates.SmokeScreen))
                 mult /= 10f;
             if (AttackModifiers.isSniperAttack)
@@ -3356,7 +3350,7 @@ public class WarUnit : MonoBehaviour
 			if (Level == 3 && nationType == Nation.German)
 				mult = 1.15f;
             if (name == "PanzerShreck")
-                multiplier += 0.15f * Level;
+                mult += 0.15f * Level;
             if (combatState.IsEnabled(CombatStates.SmokeScreen))
                 mult /= 10f;
             // Artillery targets use the tank multiplier, just as DamageRangeArtilery uses
