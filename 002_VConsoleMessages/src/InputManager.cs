@@ -157,8 +157,8 @@ public class InputManager : MonoBehaviour {
 					Input.GetTouch (1).deltaTime;
 				
 				// With varianceInDistances at 5, a shrink of 4 pixels or more zooms in and a spread
-				// of 4 pixels or more zooms out. Both fingers must move faster than minPinchSpeed pixels
-				// per second. Example: touchDelta -32 gives ZoomIn(32/320*0.025*15) =
+				// of 4 pixels or more zooms out. Both fingers must move faster than minPinchSpeed
+				// pixels per second. Example: touchDelta -32 gives ZoomIn(32/320*0.025*15) =
 				// ZoomIn(0.0375).
 				if (touchDelta + varianceInDistances <= 1 &&
 				    speedTouch0 > minPinchSpeed && speedTouch1 > minPinchSpeed)

@@ -726,9 +726,9 @@ public class VConsole : MonoBehaviour {
 
 	/// <summary>
 	/// Splits on ';' outside double quotes; an escaped quote is no quote. "//" outside quotes
-	/// comments out the rest of the line. Newlines are
-	/// dropped, so a line break alone does not end a command. Quotes are kept for SplitInputs. The
-	/// last segment is always returned, even when empty, and ParseRoutine skips empty ones.
+	/// comments out the rest of the line. Newlines are dropped, so a line break alone does not end
+	/// a command. Quotes are kept for SplitInputs. The last segment is always returned, even when
+	/// empty, and ParseRoutine skips empty ones.
 	/// </summary>
 	IEnumerable<string> SplitCommands(string inputText) {
 		System.Text.StringBuilder builder = new System.Text.StringBuilder();
