@@ -15,13 +15,11 @@ public class ScaledRect : MonoBehaviour
 	// Function to calculate scaled rect from real coordinates
 	public static Rect scaledRect(float x, float y, float width, float height)
 	{
-		var r = default(Rect);
 		// Scaling to screen resolution
 		x = x * Screen.width / customWidth;
 		y = y * Screen.height / customHeight;
 		width = width * Screen.width / customWidth;
 		height = height * Screen.height / customHeight;
-		r = new Rect(x, y, width, height);
-		return r;
+		return new Rect(x, y, width, height);
 	}
 }
