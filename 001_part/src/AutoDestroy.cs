@@ -1,5 +1,4 @@
 #pragma warning disable 219
-using Boo.Lang.Runtime;
 using UnityEngine;
 [global::System.Serializable]
 public class AutoDestroy : MonoBehaviour

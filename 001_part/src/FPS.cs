@@ -1,5 +1,4 @@
 #pragma warning disable 219
-using Boo.Lang.Runtime;
 using UnityEngine;
 
 // Attach this script as a parent to the fps display item
@@ -45,7 +44,7 @@ public class FPS : MonoBehaviour
 		// its own window.
 		if (!(timeleft > 0))
 		{
-			GetComponent<GUIText>().text = RuntimeServices.op_Addition(string.Empty, (accum / frames).ToString("f2"));
+			GetComponent<GUIText>().text = (accum / frames).ToString("f2");
 			timeleft = updateInterval;
 			accum = 0;
 			frames = 0;
