@@ -143,8 +143,7 @@ public class AccountCode : MonoBehaviour
     {
         foreach (var t in Info)
         {
-            var fieldtype = t._fieldType;
-            switch (fieldtype)
+            switch (t._fieldType)
             {
                 case eFieldType.Required:
                     if (t._value == string.Empty)

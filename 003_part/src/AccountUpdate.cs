@@ -53,7 +53,7 @@ public class AccountUpdate : MonoBehaviour
         form.AddField("intent", "1");
         foreach (var t in Info)
             if (t._field != string.Empty)
-                form.AddField(t._field.Trim() + string.Empty, t._value.Trim());
+                form.AddField(t._field.Trim(), t._value.Trim());
 
         var _web = new WWW(website + "/updateacct.php", form);
         yield return _web;
@@ -114,8 +114,7 @@ public class AccountUpdate : MonoBehaviour
     {
         foreach (var t in Info)
         {
-            var fieldtype = t._fieldType;
-            switch (fieldtype)
+            switch (t._fieldType)
             {
                 case eFieldType.Required:
                     if (t._value == string.Empty)
