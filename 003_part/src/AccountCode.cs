@@ -314,8 +314,4 @@ public class AccountCode : MonoBehaviour
                 break;
         }
     }
-
-    public virtual void Main()
-    {
-    }
 }

@@ -283,8 +283,4 @@ public class AccountUpdate : MonoBehaviour
                 break;
         }
     }
-
-    public virtual void Main()
-    {
-    }
 }
