@@ -20,7 +20,7 @@ public class AnimatorSequence : MonoBehaviour {
 			Destroy(gameObject);
 			return;
 		}
-		GameObject part = (GameObject)Instantiate(sequence[current], transform.position, transform.rotation);
+		GameObject part = Instantiate(sequence[current], transform.position, transform.rotation);
 		ParticleDestroy ending = part.GetComponent<ParticleDestroy>();
 		if (ending != null)
 			ending.seq = this;

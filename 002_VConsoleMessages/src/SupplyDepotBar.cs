@@ -134,7 +134,7 @@ public class SupplyDepotBar : MonoBehaviour
             {
                 // Resupply tooltip. It is placed further right (0.3) than the reinforcement
                 // tooltips (0).
-                GameObject tooltip = Instantiate(tooltip_ability) as GameObject;
+                GameObject tooltip = Instantiate(tooltip_ability);
                 
                 tooltip.transform.parent = tButtons[i].transform;
                 tooltip.transform.localPosition = new Vector3(0.3f, 0.51f, -5f);
@@ -163,7 +163,7 @@ public class SupplyDepotBar : MonoBehaviour
                 {
                     if(reinforcements[i-1].unit.name == "Inf_Paratrooper")
                     {
-                        GameObject tooltip = Instantiate(tooltip_ability) as GameObject;
+                        GameObject tooltip = Instantiate(tooltip_ability);
                         
                         tooltip.transform.parent = tButtons[i].transform;
                         tooltip.transform.localPosition = new Vector3(0f, 0.51f, -5f);
@@ -184,7 +184,7 @@ public class SupplyDepotBar : MonoBehaviour
                     }
                     else if(reinforcements[i-1].unit.name == "Air_Bf109f")
                     {
-                        GameObject tooltip = Instantiate(tooltip_ability) as GameObject;
+                        GameObject tooltip = Instantiate(tooltip_ability);
                         
                         tooltip.transform.parent = tButtons[i].transform;
                         tooltip.transform.localPosition = new Vector3(0f, 0.51f, -5f);
@@ -207,7 +207,7 @@ public class SupplyDepotBar : MonoBehaviour
                     {
                         // Other units copy their own prefab's "Tooltip" child, so each such prefab
                         // must have one.
-                        GameObject tooltip = Instantiate(reinforcements[i-1].unit.transform.Find("Tooltip").gameObject) as GameObject;
+                        GameObject tooltip = Instantiate(reinforcements[i-1].unit.transform.Find("Tooltip").gameObject);
 
                         tooltip.transform.parent = tButtons[i].transform;
                         tooltip.transform.localPosition = new Vector3(0.17f,0.29f,-3f); 
@@ -471,7 +471,7 @@ public class SupplyDepotBar : MonoBehaviour
     						HumanPlayer.Instance.cash = 0;
                         // This recomputes the same cost, so it must run before the refill below
                         // zeroes the missing amounts.
-                        ObjectivesManager.Instance.ReinforcementsUsed((int)Mathf.CeilToInt(w.supplyCostPerUnit * (w.maxUnitSize - w.unitSize) + (w.ammo < w.maxAmmo ? 30 : 0) + (w.fuel < w.maxFuel ? 30 : 0)));
+                        ObjectivesManager.Instance.ReinforcementsUsed(Mathf.CeilToInt(w.supplyCostPerUnit * (w.maxUnitSize - w.unitSize) + (w.ammo < w.maxAmmo ? 30 : 0) + (w.fuel < w.maxFuel ? 30 : 0)));
                         
                         UpdateButtonStates();
                         w.fuel = w.maxFuel;
@@ -513,7 +513,7 @@ public class SupplyDepotBar : MonoBehaviour
                             HumanPlayer.Instance.cash -= reinforcements[selectedItem-1].cost;
         					if (HumanPlayer.Instance.cash < 0)
         						HumanPlayer.Instance.cash = 0;
-                            ObjectivesManager.Instance.ReinforcementsUsed((int)reinforcements[selectedItem - 1].cost);
+                            ObjectivesManager.Instance.ReinforcementsUsed(reinforcements[selectedItem - 1].cost);
                             UpdateButtonStates();
                             Toggle("FinishToggle");
 
@@ -567,14 +567,14 @@ public class SupplyDepotBar : MonoBehaviour
         HumanPlayer.Instance.cash -= reinforcements[old_selected - 1].cost;
 		if (HumanPlayer.Instance.cash < 0)
 			HumanPlayer.Instance.cash = 0;
-        ObjectivesManager.Instance.ReinforcementsUsed((int)reinforcements[old_selected - 1].cost);
+        ObjectivesManager.Instance.ReinforcementsUsed(reinforcements[old_selected - 1].cost);
         UpdateButtonStates();
                             
-        WarUnit supplyUnit = Instantiate(reinforcements[old_selected - 1].unit, HexMap.Instance.GetMapPos(destX, destY), Quaternion.identity) as WarUnit;
+        WarUnit supplyUnit = Instantiate(reinforcements[old_selected - 1].unit, HexMap.Instance.GetMapPos(destX, destY), Quaternion.identity);
         if (supplyUnit == null)
             return;
 
-        HexMap.Instance.players[(int)HexMap.Instance.currentPlayer].AssignWarUnitOwnership(supplyUnit);
+        HexMap.Instance.players[HexMap.Instance.currentPlayer].AssignWarUnitOwnership(supplyUnit);
 
         supplyUnit.name = reinforcements[old_selected - 1].unit.name;
         supplyUnit.row = destX;
@@ -593,14 +593,14 @@ public class SupplyDepotBar : MonoBehaviour
         HumanPlayer.Instance.cash -= reinforcements[selectedStuff - 1].cost;
         if (HumanPlayer.Instance.cash < 0)
             HumanPlayer.Instance.cash = 0;
-        ObjectivesManager.Instance.ReinforcementsUsed((int)reinforcements[selectedStuff - 1].cost);
+        ObjectivesManager.Instance.ReinforcementsUsed(reinforcements[selectedStuff - 1].cost);
         UpdateButtonStates();
 
-        WarUnit supplyUnit = Instantiate(reinforcements[selectedStuff - 1].unit, HexMap.Instance.GetMapPos(destX_new, destY_new), Quaternion.identity) as WarUnit;
+        WarUnit supplyUnit = Instantiate(reinforcements[selectedStuff - 1].unit, HexMap.Instance.GetMapPos(destX_new, destY_new), Quaternion.identity);
         if (supplyUnit == null)
             return;
 
-        HexMap.Instance.players[(int)HexMap.Instance.currentPlayer].AssignWarUnitOwnership(supplyUnit);
+        HexMap.Instance.players[HexMap.Instance.currentPlayer].AssignWarUnitOwnership(supplyUnit);
 
         supplyUnit.name = reinforcements[selectedStuff - 1].unit.name;
         supplyUnit.row = destX_new;
@@ -622,7 +622,7 @@ public class SupplyDepotBar : MonoBehaviour
             aux = buttons.Count > 0 ? buttons.Count - 1 : 0;
         Debug.Log("Inserting button at index " + aux);
 
-        buttons.Insert(aux, Instantiate(templateButton, new Vector3(2.0f, 2.0f, -50f), Quaternion.identity) as GameObject);
+        buttons.Insert(aux, Instantiate(templateButton, new Vector3(2.0f, 2.0f, -50f), Quaternion.identity));
         buttons[aux].name = tempName;
         buttons[aux].GetComponent<tk2dUIItem>().sendMessageTarget = gameObject;
         buttons[aux].GetComponent<tk2dUIItem>().sendMessageArgument = tempName;		

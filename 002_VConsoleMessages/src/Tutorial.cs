@@ -125,12 +125,12 @@ public class Tutorial : MonoBehaviour
 		this.supplyBar = SupplyDepotBar.Instance.gameObject;
 		// Puts the frame half a frame height (60 px) below the top of the screen, measured through
 		// the parent camera.
-		this.frame.transform.position = new Vector3(this.frame.transform.position.x, base.transform.parent.GetComponent<Camera>().ScreenToWorldPoint(new Vector3(0f, (float)Screen.height - this.frameHeight / 2f, 0f)).y, 20f);
+		this.frame.transform.position = new Vector3(this.frame.transform.position.x, base.transform.parent.GetComponent<Camera>().ScreenToWorldPoint(new Vector3(0f, Screen.height - this.frameHeight / 2f, 0f)).y, 20f);
 		if (Screen.width == 1024)
 		{
 			// At a screen width of 1024 the frame sits 1.35 frame heights (162 px) below the top
 			// instead.
-			this.frame.transform.position = new Vector3(this.frame.transform.position.x, base.transform.parent.GetComponent<Camera>().ScreenToWorldPoint(new Vector3(0f, (float)Screen.height - 1.35f * this.frameHeight, 0f)).y, 20f);
+			this.frame.transform.position = new Vector3(this.frame.transform.position.x, base.transform.parent.GetComponent<Camera>().ScreenToWorldPoint(new Vector3(0f, Screen.height - 1.35f * this.frameHeight, 0f)).y, 20f);
 		}
 		// Both stay hidden until Update sees that input is enabled and starts UnRollFrame.
 		this.general.gameObject.SetActive(false);
@@ -147,13 +147,13 @@ public class Tutorial : MonoBehaviour
 		SupplyDepotBar.Instance.gameObject.SetActive(false);
 		yield return new WaitForSeconds(0.5f);
 		int currentWidth = 40;
-		while ((float)currentWidth < this.frameWidth)
+		while (currentWidth < this.frameWidth)
 		{
 			yield return new WaitForSeconds(0.01f);
 			// The width steps are 40, 70, ... 640, 670, so the last step overshoots 660 and the
 			// line after the loop clamps it.
 			currentWidth += 30;
-			this.frame.dimensions = new Vector2((float)currentWidth, this.frameHeight);
+			this.frame.dimensions = new Vector2(currentWidth, this.frameHeight);
 		}
 		this.frame.dimensions = new Vector2(this.frameWidth, this.frameHeight);
 		this.general.gameObject.SetActive(true);
@@ -317,14 +317,14 @@ public class Tutorial : MonoBehaviour
 		this.arrow.SetActive(true);
 		// 50 px left of the right edge and 32 px above the bottom of the main camera, parented to
 		// EndTurnButton.
-		this.arrow.transform.position = new Vector3(Camera.main.ScreenToWorldPoint(new Vector3((float)(Camera.main.pixelWidth - 50), 0f, 0f)).x, Camera.main.ScreenToWorldPoint(new Vector3(0f, 32f, 0f)).y, -20f) + this.arrowOffset;
+		this.arrow.transform.position = new Vector3(Camera.main.ScreenToWorldPoint(new Vector3(Camera.main.pixelWidth - 50, 0f, 0f)).x, Camera.main.ScreenToWorldPoint(new Vector3(0f, 32f, 0f)).y, -20f) + this.arrowOffset;
 		this.arrow.transform.parent = GameObject.Find("EndTurnButton").transform;
 		yield return this.StartCoroutine(this.ShowText(6, true));
 		// The tiger gets movement back only after the turn ends. The arrow is re-placed on every
 		// poll.
 		while (this.tiger.movementLeft <= 0)
 		{
-			this.arrow.transform.position = new Vector3(Camera.main.ScreenToWorldPoint(new Vector3((float)(Camera.main.pixelWidth - 50), 0f, 0f)).x, Camera.main.ScreenToWorldPoint(new Vector3(0f, 32f, 0f)).y, -20f) + this.arrowOffset;
+			this.arrow.transform.position = new Vector3(Camera.main.ScreenToWorldPoint(new Vector3(Camera.main.pixelWidth - 50, 0f, 0f)).x, Camera.main.ScreenToWorldPoint(new Vector3(0f, 32f, 0f)).y, -20f) + this.arrowOffset;
 			yield return new WaitForSeconds(0.3f);
 		}
 		// Unparented before it points at the city, otherwise it would keep following the end turn

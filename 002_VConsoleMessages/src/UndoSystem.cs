@@ -12,7 +12,7 @@ public class UndoSystem : MonoBehaviour
 		{
 			if (UndoSystem.instance == null)
 			{
-				UndoSystem.instance = (UnityEngine.Object.Instantiate(Resources.Load("UI/UndoButton") as GameObject, Vector3.zero, Quaternion.identity) as GameObject).GetComponent<UndoSystem>();
+				UndoSystem.instance = UnityEngine.Object.Instantiate(Resources.Load("UI/UndoButton") as GameObject, Vector3.zero, Quaternion.identity).GetComponent<UndoSystem>();
 			}
 			return UndoSystem.instance;
 		}
@@ -31,7 +31,7 @@ public class UndoSystem : MonoBehaviour
 			UndoSystem.instance = this;
 			Camera component = GameObject.Find("CameraGUI").GetComponent<Camera>();
 			// Placed 5 px past the right screen edge, at half the world y of the bottom edge.
-			base.transform.localPosition = new Vector3(component.GetComponent<Camera>().ScreenToWorldPoint(new Vector3((float)(Screen.width + 5), 0f, 0f)).x, component.GetComponent<Camera>().ScreenToWorldPoint(new Vector3(0f, 0f, 0f)).y / 2f, 10f);
+			base.transform.localPosition = new Vector3(component.GetComponent<Camera>().ScreenToWorldPoint(new Vector3(Screen.width + 5, 0f, 0f)).x, component.GetComponent<Camera>().ScreenToWorldPoint(new Vector3(0f, 0f, 0f)).y / 2f, 10f);
 			tk2dUIItem component2 = base.GetComponent<tk2dUIItem>();
 			component2.sendMessageTarget = base.gameObject;
 			// Releasing the button calls Undo("0"). Undo ignores the argument.

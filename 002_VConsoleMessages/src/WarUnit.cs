@@ -350,7 +350,7 @@ public class WarUnit : MonoBehaviour
         {
             unitSizeText1.text = firstNo.ToString();
         }
-        unitSizeText2.text = ((Mathf.CeilToInt((float)value)) % 10).ToString();
+        unitSizeText2.text = (Mathf.CeilToInt(value) % 10).ToString();
 
         // The life bar height is the fractional part of the size times 13, and full at whole
         // numbers: 7.4 gives 5.2 and 7.0 gives 13.
@@ -727,7 +727,7 @@ public class WarUnit : MonoBehaviour
 		isEntrenched = false;
 		if (isCamouflaged)
 			IsCamouflaged = false;
-        ((tk2dSprite)entrenchIcon).gameObject.SetActive(isEntrenched);
+        entrenchIcon.gameObject.SetActive(isEntrenched);
 
 		ReHighLighting(false);
 		movementList.Clear();
@@ -816,8 +816,8 @@ public class WarUnit : MonoBehaviour
 	public void GetSelectionPrefab()
 	{
 		if (nationType == Nation.German) {
-			selectionIcon1 = (GameObject)Instantiate(GameObject.Find("SelectedUnitPrefab"));
-			selectionIcon2 = (GameObject)Instantiate(GameObject.Find("SelectedUnitPrefab"));
+			selectionIcon1 = Instantiate(GameObject.Find("SelectedUnitPrefab"));
+			selectionIcon2 = Instantiate(GameObject.Find("SelectedUnitPrefab"));
 			selectionIcon1.transform.parent = transform;
 			selectionIcon2.transform.parent = transform;
 			selectionIcon1.transform.position = HexMap.Instance.GetMapPos(row, column);
@@ -2784,7 +2784,7 @@ public class WarUnit : MonoBehaviour
 		    if (IsEntrenched && ObjectivesManager.Instance.loaded) {
 				SoundManager.Instance.PlayEffect(SoundManager.SoundType.Entrench);
 			}
-            ((tk2dSprite)entrenchIcon).gameObject.SetActive(isEntrenched);
+            entrenchIcon.gameObject.SetActive(isEntrenched);
             HighlighMovement(false, MovementLeft, row, column);
             HighLightAttack(false, 0, row, column);
             // Entrenching, in either direction, uses up both the attack and the move for this
