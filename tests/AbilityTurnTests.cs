@@ -224,7 +224,7 @@ public class TurnTests : World
 		battle.Map.SetUnit(enemy);
 		enemy.movementLeft = 1;
 		AIController plan = enemy.GetComponent<AIController>();
-		plan.MoveAtEnemy2(tank.row, tank.column, enemy.row, enemy.column, -3);
+		plan.MoveAtEnemy(tank.row, tank.column, enemy.row, enemy.column, -3);
 		Assert.Equal(1, battle.Map.ManhattanDistance(enemy.row, enemy.column, (int)plan.moveTo.x, (int)plan.moveTo.y));
 	}
 

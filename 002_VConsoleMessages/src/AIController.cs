@@ -83,7 +83,7 @@ public class AIController : MonoBehaviour
     /// tried as x-1, x+1, y-1, y+1, then two diagonals whose side depends on whether x is even. The
     /// plan stops at optimalRange, when movement runs out, or when no neighbour improves.
     /// </summary>
-    public void MoveAtEnemy2(int xT, int yT, int xAI, int yAI, int distanceToTarget)
+    public void MoveAtEnemy(int xT, int yT, int xAI, int yAI, int distanceToTarget)
     {
         moveTo.x = xAI;
         moveTo.y = yAI;
@@ -141,7 +141,7 @@ public class AIController : MonoBehaviour
                 else
                 {
                     // On even columns the extra neighbours lie at y-1, on odd columns at y+1. This
-                    // must match the neighbour order in DetectEnemies2.
+                    // must match the neighbour order in DetectEnemies.
                     if(currentX % 2 == 0)
                     {
                         if(ValidateMove(currentX - 1, currentY -1) && HexMap.Instance.ManhattanDistance(xT, yT, currentX - 1, currentY - 1) < mDistAux)
@@ -288,10 +288,10 @@ public class AIController : MonoBehaviour
     /// </summary>
     public bool CheckEnemiesAfterMove()
     {
-        // DetectEnemies2 keeps an earlier target when it finds none, and this rescan acts only
+        // DetectEnemies keeps an earlier target when it finds none, and this rescan acts only
         // on what it finds.
         target = null;
-        DetectEnemies2(gameObject.GetComponent<WarUnit>().row,
+        DetectEnemies(gameObject.GetComponent<WarUnit>().row,
         gameObject.GetComponent<WarUnit>().column, true);
 
         if(target == null)
@@ -366,7 +366,7 @@ public class AIController : MonoBehaviour
     /// most once and the first enemy found is among the nearest by step count. The search ends at
     /// the first uncamouflaged enemy it acts on, or once lengths pass detectionRange.
     /// </summary>
-    public void DetectEnemies2(int x, int y, bool shootOnSight)
+    public void DetectEnemies(int x, int y, bool shootOnSight)
     {
 
         // target itself is not cleared here; when no enemy is found, it keeps its previous value.
@@ -449,7 +449,7 @@ public class AIController : MonoBehaviour
                         int xAI = gameObject.GetComponent<WarUnit>().row;
                         int yAI = gameObject.GetComponent<WarUnit>().column;
                         isTargetInRange = false;
-                        MoveAtEnemy2(xT, yT, xAI, yAI, p.length);
+                        MoveAtEnemy(xT, yT, xAI, yAI, p.length);
                         // No step was possible toward this enemy. Keep searching the queue, but do
                         // not expand this hex's neighbours.
                         if((int)moveTo.x == xAI && (int)moveTo.y == yAI)
@@ -494,9 +494,9 @@ public class AIController : MonoBehaviour
                         {
                             DebugVerbose("I will die from fighting " + target.name + ", better RUN");
                             isRunningAway = true;
-                            // -3 forces the fleeing branch of MoveAtEnemy2, replacing the move
+                            // -3 forces the fleeing branch of MoveAtEnemy, replacing the move
                             // just planned.
-                            MoveAtEnemy2(xT, yT, xAI, yAI, -3);
+                            MoveAtEnemy(xT, yT, xAI, yAI, -3);
                         }
                         isTargetInRange = false;
                     }
@@ -538,7 +538,7 @@ public class AIController : MonoBehaviour
                 visitedHex[p.x, p.y + 1] = p.length + 1;
                 pos1.Enqueue(new pos(p.x, p.y + 1, p.length + 1));
             }
-            // Same parity rule as in MoveAtEnemy2: even x adds the y-1 diagonals, odd x adds the
+            // Same parity rule as in MoveAtEnemy: even x adds the y-1 diagonals, odd x adds the
             // y+1 diagonals.
             if(p.x %2 == 0)
             {

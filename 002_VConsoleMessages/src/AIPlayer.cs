@@ -152,13 +152,13 @@ public class AIPlayer : Player
                 // approach.
                 if(unitsUnderControl[unitsIndex].movementLeft <= 0 || unitsUnderControl[unitsIndex].IsEntrenched)
                 {
-                    controller.DetectEnemies2(unitsUnderControl[unitsIndex].row, 
+                    controller.DetectEnemies(unitsUnderControl[unitsIndex].row, 
                     unitsUnderControl[unitsIndex].column, true);
                 }
 
                 else
                {
-                    controller.DetectEnemies2(unitsUnderControl[unitsIndex].row, 
+                    controller.DetectEnemies(unitsUnderControl[unitsIndex].row, 
                     unitsUnderControl[unitsIndex].column, false);
                 }
                
@@ -197,7 +197,7 @@ public class AIPlayer : Player
                                 {
                                     controller.DebugVerbose("Running away from: " + controller.target.name);
                                     controller.isRunningAway = true;
-                                    controller.MoveAtEnemy2(controller.target.row, controller.target.column, unitsUnderControl[unitsIndex].row, unitsUnderControl[unitsIndex].column, -3);
+                                    controller.MoveAtEnemy(controller.target.row, controller.target.column, unitsUnderControl[unitsIndex].row, unitsUnderControl[unitsIndex].column, -3);
                                     HexMap.Instance.MoveTo((int)controller.moveTo.x, (int)controller.moveTo.y, true);
                                 }
                                 
@@ -225,15 +225,15 @@ public class AIPlayer : Player
                                 if(controller.target)
                                 {
                                     int distance = HexMap.Instance.ManhattanDistance(unitsUnderControl[unitsIndex].row, unitsUnderControl[unitsIndex].column, controller.target.row, controller.target.column);
-                                    // isRunningAway may have been set by DetectEnemies2 in this
+                                    // isRunningAway may have been set by DetectEnemies in this
                                     // same call.
                                     if(controller.isRunningAway)
                                     {
-                                        controller.MoveAtEnemy2(controller.target.row, controller.target.column, unitsUnderControl[unitsIndex].row, unitsUnderControl[unitsIndex].column, -3);
+                                        controller.MoveAtEnemy(controller.target.row, controller.target.column, unitsUnderControl[unitsIndex].row, unitsUnderControl[unitsIndex].column, -3);
                                     }
                                     else
                                     {
-                                        controller.MoveAtEnemy2(controller.target.row, controller.target.column, unitsUnderControl[unitsIndex].row, unitsUnderControl[unitsIndex].column, distance);
+                                        controller.MoveAtEnemy(controller.target.row, controller.target.column, unitsUnderControl[unitsIndex].row, unitsUnderControl[unitsIndex].column, distance);
                                     }
                                 }
                                 controller.DebugVerbose("Moving to: " + controller.moveTo);
