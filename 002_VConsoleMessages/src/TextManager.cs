@@ -120,7 +120,7 @@ public class TextManager : MonoBehaviour
 		string[] temp;
 		// "$" marks a line break, and every piece is followed by "\n". For example, "A$B" becomes
 		// "A\nB\n". An unknown key returns "".
-		temp=text.Split("$"[0]);
+		temp=text.Split('$');
 		for(int i=0;i<temp.Length;i++)
 		{
 			if(temp.Length>1)

@@ -178,30 +178,27 @@ public class Tutorial : MonoBehaviour
 	/// </summary>
 	private string formatText(string textToFormat, TextMesh textObj, float desiredWithOfMesh)
 	{
-		string[] array = textToFormat.Split(new char[]
+		string[] words = textToFormat.Split(' ');
+		string wrapped = string.Empty;
+		string line = string.Empty;
+		for (int i = 0; i < words.Length; i++)
 		{
-			" "[0]
-		});
-		string text = string.Empty;
-		string text2 = string.Empty;
-		for (int i = 0; i < array.Length; i++)
-		{
-			text2 = text2 + array[i] + " ";
-			textObj.text = text2;
+			line = line + words[i] + " ";
+			textObj.text = line;
 			float x = textObj.GetComponent<Renderer>().bounds.size.x;
 			// A word that overflows starts a new line. A single word wider than the limit still
 			// gets a line of its own.
 			if (x > desiredWithOfMesh)
 			{
-				text2 = array[i] + " ";
-				text = text + "\n" + array[i] + " ";
+				line = words[i] + " ";
+				wrapped = wrapped + "\n" + words[i] + " ";
 			}
 			else
 			{
-				text = text + array[i] + " ";
+				wrapped = wrapped + words[i] + " ";
 			}
 		}
-		return text;
+		return wrapped;
 	}
 
 	/// <summary>
