@@ -29,14 +29,14 @@ public class UndoSystem : MonoBehaviour
 		if (UndoSystem.instance == null)
 		{
 			UndoSystem.instance = this;
-			Camera component = GameObject.Find("CameraGUI").GetComponent<Camera>();
+			Camera guiCamera = GameObject.Find("CameraGUI").GetComponent<Camera>();
 			// Placed 5 px past the right screen edge, at half the world y of the bottom edge.
-			base.transform.localPosition = new Vector3(component.GetComponent<Camera>().ScreenToWorldPoint(new Vector3(Screen.width + 5, 0f, 0f)).x, component.GetComponent<Camera>().ScreenToWorldPoint(new Vector3(0f, 0f, 0f)).y / 2f, 10f);
-			tk2dUIItem component2 = base.GetComponent<tk2dUIItem>();
-			component2.sendMessageTarget = base.gameObject;
+			base.transform.localPosition = new Vector3(guiCamera.ScreenToWorldPoint(new Vector3(Screen.width + 5, 0f, 0f)).x, guiCamera.ScreenToWorldPoint(new Vector3(0f, 0f, 0f)).y / 2f, 10f);
+			tk2dUIItem button = base.GetComponent<tk2dUIItem>();
+			button.sendMessageTarget = base.gameObject;
 			// Releasing the button calls Undo("0"). Undo ignores the argument.
-			component2.SendMessageOnReleaseMethodName = "Undo";
-			component2.sendMessageArgument = "0";
+			button.SendMessageOnReleaseMethodName = "Undo";
+			button.sendMessageArgument = "0";
 		}
 	}
 

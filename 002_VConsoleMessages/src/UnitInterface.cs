@@ -463,7 +463,6 @@ public class UnitInterface : MonoBehaviour
 		Utils.customWidth = Screen.width;
 
 		float resizeStuff = 1f;
-		resizeStuff = 1f;
 
         GUI.BeginGroup (Utils.scaledRect(rect1.x * resizeStuff + x1, rect1.y + y1, rect1.width * resizeStuff, rect1.height * resizeStuff));
 			GUI.DrawTexture (Utils.scaledRect(0, 0, width * resizeStuff, 6 * resizeStuff), aTexture, ScaleMode.ScaleAndCrop, true, 0.0F);
