@@ -1,5 +1,3 @@
-using UnityEngine;
-
 /// <summary>
 /// A capturable railway station. Like a city it marks the free hexes around it for a
 /// reinforcement; Deploy places the chosen one on such a hex.

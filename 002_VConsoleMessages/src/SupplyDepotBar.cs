@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System;
 using System.Collections.Generic;
-using System.Linq;
 
 /// <summary>
 /// Bottom supply bar. Button 0 resupplies a unit already on the map. Buttons 1..11 call in

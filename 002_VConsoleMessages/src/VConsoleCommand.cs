@@ -1,7 +1,5 @@
-using UnityEngine;
 using System;
 using System.Reflection;
-using System.Collections.Generic;
 
 #pragma warning disable 162
 
