@@ -4,11 +4,11 @@ using System.Collections.Generic;
 [System.Serializable]
 public class ScrollTextManager : MonoBehaviour {
     [System.Serializable]
-    public struct st
+    public struct QueuedText
     {
         public Vector3 pos;
         public string mess;
-        public st(Vector3 p, string m)
+        public QueuedText(Vector3 p, string m)
         {
             pos = p;
             mess = m;
@@ -19,7 +19,7 @@ public class ScrollTextManager : MonoBehaviour {
     [SerializeField]
     public static List<Vector3> texts;
     [SerializeField]
-    public static List<st> waitingQueue;
+    public static List<QueuedText> waitingQueue;
 
     /// <summary>
     /// The static lists are only created here, so go through Instance before touching texts or
@@ -33,7 +33,7 @@ public class ScrollTextManager : MonoBehaviour {
             {
                 instance = new GameObject("ScrollTextManager").AddComponent<ScrollTextManager>();
                 texts = new List<Vector3>();
-                waitingQueue = new List<st>();
+                waitingQueue = new List<QueuedText>();
             }
             return instance;
         }
@@ -66,7 +66,7 @@ public class ScrollTextManager : MonoBehaviour {
         pos += new Vector3(0, 0.1f, -3);
         if (texts.Contains(pos))
         {
-            waitingQueue.Add(new st(pos, message));            
+            waitingQueue.Add(new QueuedText(pos, message));            
         }
         else
         {
@@ -313,7 +313,7 @@ public class ScrollTextManager : MonoBehaviour {
     public void Remove(Vector3 st1)
     {
         texts.Remove(st1);
-        foreach (st s in waitingQueue)
+        foreach (QueuedText s in waitingQueue)
         {
             if (s.pos == st1)
             {

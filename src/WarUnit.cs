@@ -3415,11 +3415,11 @@ public class WarUnit : MonoBehaviour
 	[System.Serializable]
 	public class CombatState
 	{
-		WarUnit thiS;
-		public CombatState(WarUnit this1)
+		WarUnit unit;
+		public CombatState(WarUnit unit)
 		{
 			currentState = WarUnit.CombatStates.ReturnFire;
-			thiS = this1;
+			this.unit = unit;
 
 			retaliationsThisTurn = 0;
 			integrityLostThisTurn = 0f;
@@ -3511,7 +3511,7 @@ public class WarUnit : MonoBehaviour
 		public void Enable(WarUnit.CombatStates st)
 		{
 			// Elite units are never suppressed.
-			if (st == CombatStates.Supressed && thiS.isElite)
+			if (st == CombatStates.Supressed && unit.isElite)
 				return;
 			if (IsEnabled(st))
 				return;
@@ -3537,7 +3537,7 @@ public class WarUnit : MonoBehaviour
 				Disable(WarUnit.CombatStates.ReturnFire);
 				supressedTurns = 1;
                 // Suppression or knockout immediately starts a one-hex retreat away from Target.
-                thiS.StartSuppressedFallback();
+                unit.StartSuppressedFallback();
 			}
 			if (st == CombatStates.CombatFatigue)
 			{
@@ -3545,13 +3545,13 @@ public class WarUnit : MonoBehaviour
 				combatiFatigueTurns = 1;
 				// This halving is undone by the doubling in Disable. The two must stay paired, or
 				// the multipliers drift across turns.
-				thiS.AttackModifiers.DamageMultiplierInfantry *= 0.5f;
-				thiS.AttackModifiers.DamageMultiplierTank *= 0.5f;
-				ScrollTextManager.Instance.ShowText(thiS.transform.position, st.ToString());
+				unit.AttackModifiers.DamageMultiplierInfantry *= 0.5f;
+				unit.AttackModifiers.DamageMultiplierTank *= 0.5f;
+				ScrollTextManager.Instance.ShowText(unit.transform.position, st.ToString());
 			}
 			if (st == CombatStates.ShellShocked)
 			{
-				ScrollTextManager.Instance.ShowText(thiS.transform.position, "Shell Shocked");
+				ScrollTextManager.Instance.ShowText(unit.transform.position, "Shell Shocked");
 				shellshockedTurns = 1;
 				Disable(WarUnit.CombatStates.ReturnFire);
 			}
@@ -3571,8 +3571,8 @@ public class WarUnit : MonoBehaviour
 				//remove the changes
 				if (st == CombatStates.CombatFatigue)
 				{
-					thiS.AttackModifiers.DamageMultiplierInfantry *= 2f;
-					thiS.AttackModifiers.DamageMultiplierTank *= 2f;
+					unit.AttackModifiers.DamageMultiplierInfantry *= 2f;
+					unit.AttackModifiers.DamageMultiplierTank *= 2f;
 				}
 				if (st == CombatStates.SmokeScreen)
 				{
@@ -3596,12 +3596,12 @@ public class WarUnit : MonoBehaviour
 			retaliationsThisTurn++;
 			// The third retaliation within one turn fatigues the unit, except for Kv1Boss. EndTurn
 			// resets the count.
-			if (retaliationsThisTurn == 3 && thiS.name != "Kv1Boss")
+			if (retaliationsThisTurn == 3 && unit.name != "Kv1Boss")
 			{
 				if (PlayerPrefs.GetInt("bubbleInfo_fatigue") == 0 && BubbleInfo.Instance != null)
 				{
 					PlayerPrefs.SetInt("bubbleInfo_fatigue", 1);
-					BubbleInfo.Instance.ShowText(TextManager.GetText("bubbleInfo_fatigue"), thiS.transform.position, "CombatFatigue");
+					BubbleInfo.Instance.ShowText(TextManager.GetText("bubbleInfo_fatigue"), unit.transform.position, "CombatFatigue");
 				}
 				Enable(WarUnit.CombatStates.CombatFatigue);
 				Disable(CombatStates.ReturnFire);
