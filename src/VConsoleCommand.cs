@@ -133,27 +133,27 @@ public class VConsoleCommand {
 				v[i] = vars[i];
 			}
 			else if(t == typeof(float)) {
-				float result2;
-				if(!float.TryParse(n, out result2)) {
+				float parsed;
+				if(!float.TryParse(n, out parsed)) {
 					return false;
 				}
-				v[i] = result2;
+				v[i] = parsed;
 			}
 			else if(t == typeof(int)) {
 				// Parsed as float and truncated, so "3.7" gives 3 and "-2.5" gives -2.
-				float result2;
-				if(!float.TryParse(n, out result2)) {
+				float parsed;
+				if(!float.TryParse(n, out parsed)) {
 					return false;
 				}
-				v[i] = (int)result2;
+				v[i] = (int)parsed;
 			}
 			else if(t == typeof(bool)) {
-				float result2 = 0;
+				float parsed = 0;
 				
-				if(float.TryParse(n, out result2)) {
+				if(float.TryParse(n, out parsed)) {
 					// Numbers above zero are true and the rest false. For example, "0.5" is true
 					// and "-1" is false.
-					if(result2 <= 0) {
+					if(parsed <= 0) {
 						v[i] = false;
 					}
 					else {
